@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using CodeStage.AntiCheat.ObscuredTypes;
+using UnityEngine;
+
+/// <summary>
+/// Lists the visible activities, showing only those with a count above zero, and alternates the
+/// border colours of the rows shown.
+/// </summary>
+public class ActivitiesList : MonoBehaviour {
+    private readonly List<EntityElement> m_allElements = new List<EntityElement>();
+
+    [SerializeField] private Color m_color1;
+    [SerializeField] private Color m_color2;
+
+    [SerializeField] private EntityElement m_elementPrefab;
+    [SerializeField] private GameObject m_noItemsText;
+
+    [SerializeField] private RectTransform m_parent;
+
+    private void Awake() {
+        InitAll();
+    }
+
+    private void InitAll() {
+        bool b1 = true;
+        foreach (KeyValuePair<string, Entity> pair in GameData.Activities) {
+            Entity I = pair.Value;
+            if (!I.IsVisible) {
+                continue;
+            }
+
+            EntityElement itemElement = Instantiate(m_elementPrefab);
+            itemElement.transform.SetParent(m_parent);
+            itemElement.transform.localScale = Vector3.one;
+            itemElement.transform.localPosition = Vector3.zero;
+            itemElement.name = I.ID;
+            itemElement.gameObject.SetActive(false);
+            itemElement.CurrentEntity = I;
+            itemElement.SetBorderColor(b1 ? m_color1 : m_color2);
+            m_allElements.Add(itemElement);
+            itemElement.OnElementStateChanged += OnElementStateUpdate;
+            // Rows with a count of zero stay hidden until a count change shows them through
+            // OnElementStateUpdate.
+            if (pair.Value.States["count"].Value > 0) {
+                itemElement.gameObject.SetActive(true);
+                UpdateColorsAndNotItemsText();
+            }
+
+            b1 = !b1;
+        }
+    }
+
+    /// <summary>
+    /// Colours only the active rows in turn, so hidden rows do not break the alternation. The
+    /// empty-list text is shown only when no row is active.
+    /// </summary>
+    private void UpdateColorsAndNotItemsText() {
+        bool b1 = true;
+        bool b2 = false;
+        foreach (EntityElement e in m_allElements) {
+            if (e.gameObject.activeSelf) {
+                e.SetBorderColor(b1 ? m_color1 : m_color2);
+                b1 = !b1;
+                b2 = true;
+            }
+        }
+
+        if (!b2 && !m_noItemsText.activeSelf) {
+            m_noItemsText.SetActive(true);
+        } else if (b2 && m_noItemsText.activeSelf) {
+            m_noItemsText.SetActive(false);
+        }
+    }
+
+    private void OnElementStateUpdate(State s, EntityElement e) {
+        if (s.Name == "count") {
+            // Only a change between zero and non-zero toggles the row, so other count changes do
+            // not redo the colours.
+            if (e.gameObject.activeSelf && s.Value == 0) {
+                e.gameObject.SetActive(false);
+                UpdateColorsAndNotItemsText();
+            } else if (!e.gameObject.activeSelf && s.Value > 0) {
+                e.gameObject.SetActive(true);
+                UpdateColorsAndNotItemsText();
+            }
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+[RequireComponent(typeof(Image))]
+public class ColorSchemeBackground : MonoBehaviour {
+
+    public void Awake()
+    {
+        // Subscribes in Awake and applies the current scheme at once.
+        GameController.ColorSchemeChanged += ColorSchemeChanged;
+        UpdateBackground();
+    }
+
+    void ColorSchemeChanged(ColorScheme colorScheme)
+    {
+        UpdateBackground();
+    }
+
+    private void UpdateBackground()
+    {
+        var image = GetComponent<Image>();
+        // Only the sprite is swapped; the image colour is left unchanged.
+        image.sprite = MonoBehaviourSingleton<GameController>.Instance.CurrentColorScheme.BackgroundSprite;
+    }
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+[RequireComponent(typeof(Text))]
+public class ColorSchemeText : MonoBehaviour {
+
+    public ColorSchemeColorPicker Color;
+
+    private void Awake()
+    {
+        GameController.ColorSchemeChanged += ColorSchemeChanged;
+        // Colour is applied on Awake and again on each scheme change.
+        SetTextColor(Color.GetColor());
+    }
+
+    private void ColorSchemeChanged(ColorScheme colorScheme)
+    {
+        SetTextColor(Color.GetColor());
+    }
+
+    private void SetTextColor(Color c)
+    {
+        var text = GetComponent<Text>();
+        text.color = c;
+    }
+}
