@@ -14,7 +14,7 @@ public class FacebookShare : MonoBehaviour
     {
         m_btn = GetComponent<Button>();
         m_btn.onClick.AddListener(OnClick);
-        // The button starts hidden and is shown elsewhere.
+        // The button starts hidden; GreatNotification shows it once its text is set.
         gameObject.SetActive(false);
     }
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CodeStage.AntiCheat.Detectors;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Debug = UnityEngine.Debug;
 using Facebook.Unity;
@@ -128,8 +127,6 @@ public class GameController : MonoBehaviourSingleton<GameController>
     public void Save()
     {
         ObscuredPrefs.SetInt("played_time", ObscuredPrefs.GetInt("played_time", 0) + (int)m_timeFromLastSave);
-        // This overwrites the accumulated played_time from the line above with a fixed value.
-        ObscuredPrefs.SetInt("played_time", 999999999);
         m_timeFromLastSave = 0f;
         Client.Instance.SendServerMessage(new Message(MessageType.PlayerPropertyRequest));
         SaveGameSystem.Instance.SaveGame();

@@ -67,6 +67,7 @@ public class GreatNotification : MonoBehaviour
 
         // The share button gets the already localized, upper-cased text.
         FacebookShareButton.SetText(m_text.text);
+        FacebookShareButton.gameObject.SetActive(true);
 
         ScreenFader.Instance.FadeIn();
         ShowParticles(true);

@@ -70,7 +70,7 @@ public class Player
         SaveGameSystem.OnLoad += OnLoad;
 
         // InitStates does not create gold and total_score, so OnRestart leaves them untouched.
-        State state = new State("gold", CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("player_gold", 999999999));
+        State state = new State("gold", CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("gold", 0));
         state.OnStateChanged += OnGoldStateChange;
         AddPlayerState(state, true);
         AddPlayerState(new State("total_score", CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetFloat("total_score", 0)), true);
@@ -82,7 +82,7 @@ public class Player
         // their subscribers.
         AddPlayerState(new State("day", 1), true);
         AddPlayerState(new State("money", 200), true);
-        AddPlayerState(new State("total_money", 100000000), true);
+        AddPlayerState(new State("total_money", 0), true);
         AddPlayerState(new State("max_energy", 100), true);
         AddPlayerState(new State("energy", 100, false), true);
         AddPlayerState(new State("max_mood", 100), true);
@@ -280,7 +280,7 @@ public class Player
 
     public static float Money()
     {
-        return 1000000000;
+        return (float)Instance.GetPlayerState("money").Value;
     }
 
     /// <summary>
