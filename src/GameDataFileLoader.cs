@@ -545,8 +545,8 @@ public class GameDataFileLoader: MonoBehaviour
                 switch (type)
                 {
                     // A player type other than "set" or "change" keeps the Change default.
-                    case "set": cType = (isGetMoudifier) ? PlayerCommandType.SetAt : PlayerCommandType.Set; break;
-                    case "change": cType = (isGetMoudifier) ? PlayerCommandType.ChangeAt : PlayerCommandType.Change; break;
+                    case "set": cType = (isGetMoudifier) ? PlayerCommandType.SetPercent : PlayerCommandType.Set; break;
+                    case "change": cType = (isGetMoudifier) ? PlayerCommandType.ChangePercent : PlayerCommandType.Change; break;
                 }
                 // The multiply flag defaults to true when the attribute is absent.
                 bool ballance = child.Attributes["multiply"] == null || Convert.ToBoolean(child.Attributes["multiply"].Value);
@@ -569,8 +569,8 @@ public class GameDataFileLoader: MonoBehaviour
                 EntityCommandType cType = EntityCommandType.Change;
                 switch (type)
                 {
-                    case "set": cType = (isGetMoudifier) ? EntityCommandType.SetAt : EntityCommandType.Set; break;
-                    case "change": cType = (isGetMoudifier) ? EntityCommandType.ChangeAt : EntityCommandType.Change; break;
+                    case "set": cType = (isGetMoudifier) ? EntityCommandType.SetPercent : EntityCommandType.Set; break;
+                    case "change": cType = (isGetMoudifier) ? EntityCommandType.ChangePercent : EntityCommandType.Change; break;
                     case "add": cType = EntityCommandType.Add; break;
                     case "remove": cType = EntityCommandType.Remove; break;
                     case "levelup": cType = EntityCommandType.LevelUp; break;

@@ -4,7 +4,6 @@ using UnityEngine.Purchasing;
 using Newtonsoft.Json;
 using CodeStage.AntiCheat.ObscuredTypes;
 using GameAnalyticsSDK;
-using TapjoyUnity;
 using LS3Client;
 using LS3ServerLib;
 using Newtonsoft.Json.Linq;
@@ -23,27 +22,27 @@ public class InAppController : MonoBehaviour
         }
         if (p.definition.id == "com.belsara.life3.gold_100")
         {
-            new PlayerCommand(PlayerCommandType.Change, "gold", 100f).Execute();
+            new PlayerCommand(PlayerCommandType.Change, "gold", (GameExpression)100f).Execute();
         }
         else if (p.definition.id == "com.belsara.life3.gold_250")
         {
-            new PlayerCommand(PlayerCommandType.Change, "gold", 250f).Execute();
+            new PlayerCommand(PlayerCommandType.Change, "gold", (GameExpression)250f).Execute();
         }
         else if (p.definition.id == "com.belsara.life3.gold_700")
         {
-            new PlayerCommand(PlayerCommandType.Change, "gold", 700f).Execute();
+            new PlayerCommand(PlayerCommandType.Change, "gold", (GameExpression)700f).Execute();
         }
         else if (p.definition.id == "com.belsara.life3.gold_2500")
         {
-            new PlayerCommand(PlayerCommandType.Change, "gold", 2500f).Execute();
+            new PlayerCommand(PlayerCommandType.Change, "gold", (GameExpression)2500f).Execute();
         }
         else if (p.definition.id == "com.belsara.life3.gold_10000")
         {
-            new PlayerCommand(PlayerCommandType.Change, "gold", 10000f).Execute();
+            new PlayerCommand(PlayerCommandType.Change, "gold", (GameExpression)10000f).Execute();
         }
         else if (p.definition.id == "com.belsara.life3.gold_80000")
         {
-            new PlayerCommand(PlayerCommandType.Change, "gold", 80000f).Execute();
+            new PlayerCommand(PlayerCommandType.Change, "gold", (GameExpression)80000f).Execute();
         }
         else if (p.definition.id == "com.belsara.life3.time_machine")
         {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
 using System;
 using CodeStage.AntiCheat.ObscuredTypes;
 using LS3ServerLib;

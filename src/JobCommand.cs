@@ -19,7 +19,7 @@ public class JobCommand : EntityCommand
                 // current state. With state 2 and a value of -3 the check reads -2 <= -3 and
                 // fails.
                 if (Value < 0)
-                    AddRequirement(new Requirement(new GameExpression("-1 * job." + ID + "." + State + "<=" + GameExpressionValue.ExpressionString)));
+                    AddRequirement(new Requirement((GameExpression)("-1 * job." + ID + "." + State + "<=" + GameExpressionValue.ExpressionString)));
                 AddRequirement(new JobRequirement(ID, "exist"));
                 break;
             case EntityCommandType.Add:
@@ -33,7 +33,7 @@ public class JobCommand : EntityCommand
                 break;
             case EntityCommandType.SetLevel:
                 // The target level must not exceed the job's max_level.
-                AddRequirement(new Requirement(new GameExpression("job." + ID + ".max_level>=" + GameExpressionValue.ExpressionString)));
+                AddRequirement(new Requirement((GameExpression)("job." + ID + ".max_level>=" + GameExpressionValue.ExpressionString)));
                 break;
         }
     }

@@ -61,7 +61,7 @@ public class MoneyCounter : MonoBehaviour
             if (m_previousValue == m_moneyState.Value)
                 return;
 
-            m_changeValueArrows.SetArrow(m_previousValue < m_moneyState.Value ? ChangeValueArrow.ArrowType.Up : ChangeValueArrow.ArrowType.Down);
+            m_changeValueArrows.SetArrow(m_previousValue < m_moneyState.Value ? ChangeValueArrow.ArrowType.UP : ChangeValueArrow.ArrowType.DOWN);
 
             m_previousValue = m_moneyState.Value;
         }

@@ -111,7 +111,7 @@ public class OfflineIncome : MonoBehaviour
             if (itemCount > 0)
             {
                 GameAnalytics.NewDesignEvent("OfflineIncome:money", money);
-                new PlayerCommand(PlayerCommandType.Change, "money", money, true).Execute();
+                new PlayerCommand(PlayerCommandType.Change, "money", (GameExpression)money, true).Execute();
                 GameController.Instance.Save();
                 ScreenFader.Instance.FadeIn();
                 // Formats 4300 as "+$4,300".
