@@ -18,6 +18,6 @@ public class RestartButton : MonoBehaviour
         ActionConfirmation.Confirm(() =>
         {
             MonoBehaviourSingleton<GameController>.Instance.RestartGame();
-        });
+        }, null);
     }
 }
