@@ -81,6 +81,7 @@ internal static partial class Scene
             Set(state, "m_maxValueText", MakeTmp("Max", go.transform));
             Set(state, "m_currentStateChangeArrows", Arrows("ValueArrows", go.transform, up, down));
             Set(state, "m_maxStateChangeArrows", Arrows("MaxArrows", go.transform, up, down));
+            Set(state, "m_increaseParticleSystem", Make<ParticleSystem>("Particles", go.transform));
         }
         impacts.Parent = Make("ImpactIcons", header).transform;
         impacts.PositivePrefab = ImpactIconPrefab("ImpactPositive", "+");
@@ -113,6 +114,7 @@ internal static partial class Scene
         Transform tabs = Make("CategoryTabs", main).transform;
         Categories categories = Make<Categories>("Categories", main);
         GameObject actionButton = ActionButtonPrefab();
+        JobElement jobElement = ElementPrefab<JobElement>("JobElement");
         foreach (string name in ActionCategories())
         {
             GameObject go = Make(name, categories.transform);
@@ -125,6 +127,8 @@ internal static partial class Scene
             Add<VerticalLayoutGroup>(Make("Buttons", go.transform));
             TrLabel(MakeButton("Category" + Cap(name), tabs, "ui_category_" + name, () => categories.SetCurrentCategory(name)), "ui_category_" + name);
         }
+        // The held job with its level and experience (rows of JobList repeat it on the jobs screen).
+        Set(MakeList<JobScreen>("JobScreen", main, "m_parent", "ui_no_job"), "m_elementPrefab", jobElement);
         ProgressView progressView = ProgressViewPrefab();
         GameObject bonus = Make("EarnMoneyBonus", main);
         Add<AudioSource>(bonus);
@@ -136,7 +140,12 @@ internal static partial class Scene
         #endregion
 
         #region Owned lists, objectives, events
-        // TODO items, activities, jobs
+        ItemElement itemElement = ElementPrefab<ItemElement>("ItemElement");
+        Set(MakeList<ItemsList>("ItemsList", screen["items"], "m_itemsParent", "ui_no_items"), "m_itemElementPrefab", itemElement);
+        Set(MakeList<ActivitiesList>("ActivitiesList", screen["activities"], "m_parent", "ui_no_activities"), "m_elementPrefab", ElementPrefab<ActivityElement>("ActivityElement"));
+        JobList jobList = MakeList<JobList>("JobList", screen["jobs"], "m_parent", "ui_no_jobs");
+        Set(jobList, "m_itemElementPrefab", itemElement);
+        Set(jobList, "m_jobElement", jobElement);
         ObjectivesList objectives = MakeList<ObjectivesList>("ObjectivesList", screen["objectives"], "m_parent", "ui_no_objectives");
         Set(objectives, "m_elementPrefab", ObjectiveElementPrefab());
         EventList events = MakeList<EventList>("EventList", screen["events"], "m_itemsParent", "ui_no_events");
@@ -176,6 +185,7 @@ internal static partial class Scene
         GreatNotification greatNotification = Add<GreatNotification>(great);
         Set(greatNotification, "m_backgroundImage", Add<Image>(great));
         Set(greatNotification, "m_text", MakeTmp("Text", great.transform));
+        Make<ParticleSystem>("Particles", great.transform);
         Button share = TrLabel(MakeButton("FacebookShare", great.transform, "ui_share"), "ui_share");
         greatNotification.FacebookShareButton = Add<FacebookShare>(share.gameObject);
         TrLabel(MakeButton("GreatClose", great.transform, "ui_close", greatNotification.CloseNotification), "ui_close");
@@ -187,6 +197,7 @@ internal static partial class Scene
         managers.gameObject.SetActive(true);
         canvas.gameObject.SetActive(true);
 
+        Rename(canvas);
         State dayState = Player.Instance.GetPlayerState("day");
         dayState.OnStateChanged += s => day.text = LanguageController.GetStringByID("day").ToUpper() + ": " + (int)s.Value;
         day.text = LanguageController.GetStringByID("day").ToUpper() + ": " + Player.Instance.Day;
@@ -319,6 +330,46 @@ internal static partial class Scene
             if (typeof(T).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null)
                 Set(list, field, field == "m_color2" ? s_row2 : s_row1);
         return list;
+    }
+
+    /// <summary>A row of ItemsList, ActivitiesList, JobList or JobScreen.</summary>
+    private static T ElementPrefab<T>(string name) where T : EntityElement
+    {
+        GameObject go = Make(name, Prefabs);
+        T e = Add<T>(go);
+        Set(e, "m_leftLine", MakeImage("LeftLine", go.transform));
+        Set(e, "m_name", MakeTmp("Name", go.transform));
+        if (e is JobElement)
+            Set(e, "m_levelName", MakeTmp("LevelName", go.transform));
+        Set(e, "m_states", MakeTmp("States", go.transform));
+        GameObject bar = Make("Experience", go.transform);
+        ProgressBar progress = Add<ProgressBar>(bar);
+        Set(progress, "m_img", MakeImage("Fill", bar.transform));
+        Set(progress, "m_text", MakeTmp("Text", bar.transform));
+        Set(e, "m_progressBar", progress);
+        GameObject sell = Make("Sell", go.transform);
+        Need<Button>(sell).targetGraphic = Need<Image>(sell);
+        Set(e, "m_sellButton", sell.GetComponent<Button>());
+        Set(e, "m_sellButtonText", MakeTmp("Text", sell.transform));
+        Set(e, "m_sellAllButton", TrLabel(MakeButton("SellAll", go.transform, "ui_sell_all"), "ui_sell_all"));
+        Set(e, "m_rightLine", MakeImage("RightLine", go.transform));
+        return e;
+    }
+
+    /// <summary>
+    /// The lists name each row by its entity or objective; the buttons inside get that name too, so each can be
+    /// typed: Sell_ID, SellAll_ID, Leave_ID (activities), Quit_ID (jobs), Share_ID (achieved objectives).
+    /// </summary>
+    private static void Rename(Transform root)
+    {
+        foreach (EntityElement e in root.GetComponentsInChildren<EntityElement>(true))
+        {
+            string verb = e is JobElement ? "Quit_" : e is ActivityElement ? "Leave_" : "Sell_";
+            e.transform.Find("Sell").name = verb + e.name;
+            e.transform.Find("SellAll").name = "SellAll_" + e.name;
+        }
+        foreach (TwitterShare t in root.GetComponentsInChildren<TwitterShare>(true))
+            t.name = "Share_" + t.transform.parent.name;
     }
 
     private static ObjectiveElement ObjectiveElementPrefab()
