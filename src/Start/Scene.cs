@@ -87,8 +87,8 @@ internal static partial class Scene
         impacts.PositivePrefab = ImpactIconPrefab("ImpactPositive", "+");
         impacts.NegativePrefab = ImpactIconPrefab("ImpactNegative", "-");
         PauseMenu pause = Make<PauseMenu>("PauseMenu", header);
-        TrLabel(MakeButton("Pause", pause.transform, "ui_pause", pause.Pause), "ui_pause");
-        Set(pause, "m_unpauseButton", TrLabel(MakeButton("Unpause", pause.transform, "ui_continue", pause.UnPause), "ui_continue"));
+        TrButton("Pause", pause.transform, "pause", pause.Pause);
+        Set(pause, "m_unpauseButton", TrButton("Unpause", pause.transform, "resume", pause.UnPause));
         #endregion
 
         #region Screens and footer
@@ -100,13 +100,13 @@ internal static partial class Scene
             Need<CanvasGroup>(go);
             Add<Animator>(go);
             Add<GameScreen>(go).ScreenEnabled = name == "main";
-            Tr(MakeTmp("Title", go.transform), "ui_screen_" + name);
+            Label("Title", go.transform, name);
             screen[name] = go.transform;
         }
         Transform footer = Make("Footer", canvas).transform;
         foreach (string name in s_screens)
-            TrLabel(MakeButton<MultiImageButton>("Screen" + Cap(name), footer, "ui_screen_" + name, () => screens.SetScreen(name)), "ui_screen_" + name);
-        TrLabel(MakeButton("MenuOpen", footer, "ui_menu", () => menus.Open("GameMenu")), "ui_menu");
+            TrButton<MultiImageButton>("Screen" + Cap(name), footer, name, () => screens.SetScreen(name));
+        TrButton("MenuOpen", footer, "menu", () => menus.Open("GameMenu"));
         #endregion
 
         #region Main screen
@@ -123,12 +123,12 @@ internal static partial class Scene
             Category category = name == "inapp" ? Add<InAppCategory>(go) : Add<Category>(go);
             Set(category, "m_actionButtonPrefab", actionButton);
             Set(category, "m_categoryEnabled", name == "general");
-            Set(category, "m_noActionsText", Tr(MakeTmp("NoActions", go.transform, "ui_no_actions"), "ui_no_actions"));
+            Set(category, "m_noActionsText", Label("NoActions", go.transform, "no_actions"));
             Add<VerticalLayoutGroup>(Make("Buttons", go.transform));
-            TrLabel(MakeButton("Category" + Cap(name), tabs, "ui_category_" + name, () => categories.SetCurrentCategory(name)), "ui_category_" + name);
+            TrButton("Category" + Cap(name), tabs, name, () => categories.SetCurrentCategory(name));
         }
         // The held job with its level and experience (rows of JobList repeat it on the jobs screen).
-        Set(MakeList<JobScreen>("JobScreen", main, "m_parent", "ui_no_job"), "m_elementPrefab", jobElement);
+        Set(MakeList<JobScreen>("JobScreen", main, "m_parent", "no_jobs"), "m_elementPrefab", jobElement);
         ProgressView progressView = ProgressViewPrefab();
         GameObject bonus = Make("EarnMoneyBonus", main);
         Add<AudioSource>(bonus);
@@ -141,14 +141,14 @@ internal static partial class Scene
 
         #region Owned lists, objectives, events
         ItemElement itemElement = ElementPrefab<ItemElement>("ItemElement");
-        Set(MakeList<ItemsList>("ItemsList", screen["items"], "m_itemsParent", "ui_no_items"), "m_itemElementPrefab", itemElement);
-        Set(MakeList<ActivitiesList>("ActivitiesList", screen["activities"], "m_parent", "ui_no_activities"), "m_elementPrefab", ElementPrefab<ActivityElement>("ActivityElement"));
-        JobList jobList = MakeList<JobList>("JobList", screen["jobs"], "m_parent", "ui_no_jobs");
+        Set(MakeList<ItemsList>("ItemsList", screen["items"], "m_itemsParent", "no_items"), "m_itemElementPrefab", itemElement);
+        Set(MakeList<ActivitiesList>("ActivitiesList", screen["activities"], "m_parent", "no_activities"), "m_elementPrefab", ElementPrefab<ActivityElement>("ActivityElement"));
+        JobList jobList = MakeList<JobList>("JobList", screen["jobs"], "m_parent", "no_jobs");
         Set(jobList, "m_itemElementPrefab", itemElement);
         Set(jobList, "m_jobElement", jobElement);
-        ObjectivesList objectives = MakeList<ObjectivesList>("ObjectivesList", screen["objectives"], "m_parent", "ui_no_objectives");
+        ObjectivesList objectives = MakeList<ObjectivesList>("ObjectivesList", screen["objectives"], "m_parent", "no_objectives");
         Set(objectives, "m_elementPrefab", ObjectiveElementPrefab());
-        EventList events = MakeList<EventList>("EventList", screen["events"], "m_itemsParent", "ui_no_events");
+        EventList events = MakeList<EventList>("EventList", screen["events"], "m_itemsParent", "no_events");
         Set(events, "m_elementPrefab", EventElementPrefab());
         #endregion
 
@@ -159,12 +159,12 @@ internal static partial class Scene
         #region Menus and pop-ups
         Transform menusParent = Make("Menus", canvas).transform;
         GameMenu gameMenu = Make<GameMenu>("GameMenu", menusParent);
-        Tr(MakeTmp("Title", gameMenu.transform, "ui_menu"), "ui_menu");
+        Label("Title", gameMenu.transform, "menu");
         foreach (string name in new[] { "objectives", "events", "online", "settings" })
-            TrLabel(MakeButton("Menu" + Cap(name), gameMenu.transform, "ui_screen_" + name, () => { MenuController.CloseAll(); screens.SetScreen(name); }), "ui_screen_" + name);
+            TrButton("Menu" + Cap(name), gameMenu.transform, name, () => { MenuController.CloseAll(); screens.SetScreen(name); });
         menus.MenusParent = menusParent;
         menus.FooterUIParent = footer;
-        menus.CloseButton = TrLabel(MakeButton("MenuClose", menusParent, "ui_close", menus.CloseButtonPress), "ui_close");
+        menus.CloseButton = TrButton("MenuClose", menusParent, "close", menus.CloseButtonPress);
 
         Make("ProgressViews", canvas);
 
@@ -176,9 +176,9 @@ internal static partial class Scene
         Set(impactInfo, "m_descriptionNegativeColor", s_minus);
 
         ActionConfirmation confirmation = Make<ActionConfirmation>("ActionConfirmation", canvas);
-        Tr(MakeTmp("Question", confirmation.transform, "ui_are_you_sure", false), "ui_are_you_sure");
-        TrLabel(MakeButton<Button>("ConfirmYes", confirmation.transform, "ui_yes", confirmation.YesButtonClick, false), "ui_yes");
-        TrLabel(MakeButton<Button>("ConfirmNo", confirmation.transform, "ui_no", confirmation.NoButtonClick, false), "ui_no");
+        Label("Question", confirmation.transform, "restart_confirm", false);
+        TrButton("ConfirmYes", confirmation.transform, "yes", confirmation.YesButtonClick, false);
+        TrButton("ConfirmNo", confirmation.transform, "no", confirmation.NoButtonClick, false);
 
         GameObject great = Make("GreatNotification", canvas, false);
         Add<AudioSource>(great);
@@ -186,9 +186,9 @@ internal static partial class Scene
         Set(greatNotification, "m_backgroundImage", Add<Image>(great));
         Set(greatNotification, "m_text", MakeTmp("Text", great.transform));
         Make<ParticleSystem>("Particles", great.transform);
-        Button share = TrLabel(MakeButton("FacebookShare", great.transform, "ui_share"), "ui_share");
+        Button share = TrButton("FacebookShare", great.transform, "share");
         greatNotification.FacebookShareButton = Add<FacebookShare>(share.gameObject);
-        TrLabel(MakeButton("GreatClose", great.transform, "ui_close", greatNotification.CloseNotification), "ui_close");
+        TrButton("GreatClose", great.transform, "close", greatNotification.CloseNotification);
         Set(notifications, "m_greatNotification", greatNotification);
         Set(notifications, "m_notificationPrefab", EventNotificationPrefab());
         Set(notifications, "m_commonNotificationPrefab", CommonNotificationPrefab());
@@ -324,7 +324,7 @@ internal static partial class Scene
     private static T MakeList<T>(string name, Transform screen, string rowsField, string emptyId) where T : MonoBehaviour
     {
         T list = Make<T>(name, screen);
-        Set(list, "m_noItemsText", Tr(MakeTmp("NoItems", list.transform), emptyId).gameObject);
+        Set(list, "m_noItemsText", Label("NoItems", list.transform, emptyId).gameObject);
         Set(list, rowsField, (RectTransform)Make("Rows", list.transform).transform);
         foreach (string field in new[] { "m_color1", "m_color", "m_color2" })
             if (typeof(T).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null)
@@ -351,7 +351,7 @@ internal static partial class Scene
         Need<Button>(sell).targetGraphic = Need<Image>(sell);
         Set(e, "m_sellButton", sell.GetComponent<Button>());
         Set(e, "m_sellButtonText", MakeTmp("Text", sell.transform));
-        Set(e, "m_sellAllButton", TrLabel(MakeButton("SellAll", go.transform, "ui_sell_all"), "ui_sell_all"));
+        Set(e, "m_sellAllButton", TrButton("SellAll", go.transform, "sell_all"));
         Set(e, "m_rightLine", MakeImage("RightLine", go.transform));
         return e;
     }
@@ -380,8 +380,8 @@ internal static partial class Scene
         Set(e, "m_leftLine", MakeImage("LeftLine", go.transform));
         Set(e, "m_text", MakeTmp("Name", go.transform));
         Set(e, "m_description", MakeTmp("Description", go.transform));
-        Set(e, "m_achieveText", Tr(MakeTmp("Achieved", go.transform), "ui_achieved"));
-        Add<TwitterShare>(TrLabel(MakeButton("TwitterShare", go.transform, "ui_share"), "ui_share").gameObject);
+        Set(e, "m_achieveText", Label("Achieved", go.transform, "achieved"));
+        Add<TwitterShare>(TrButton("TwitterShare", go.transform, "share").gameObject);
         Set(e, "m_rightLine", MakeImage("RightLine", go.transform));
         Set(e, "m_descriptionPositiveColor", s_plus);
         Set(e, "m_descriptionNegativeColor", s_minus);
@@ -407,9 +407,9 @@ internal static partial class Scene
         Add<AudioSource>(go);
         FallingCoins coins = Add<FallingCoins>(go);
         coins.Content = Make("CoinsGame", go.transform);
-        Tr(MakeTmp("Title", coins.Content.transform, "ui_catch_coins"), "ui_catch_coins");
+        Label("Title", coins.Content.transform, "catch_coins");
         coins.MoneyCollected = MakeTmp("CoinsMoney", coins.Content.transform);
-        Tr(MakeTmp("LivesLabel", coins.Content.transform, "ui_lives"), "ui_lives");
+        Label("LivesLabel", coins.Content.transform, "lives");
         coins.LivesLeft = MakeTmp("CoinsLives", coins.Content.transform);
         coins.CoinsContainer = Make("Coins", coins.Content.transform);
         ((RectTransform)coins.CoinsContainer.transform).sizeDelta = new Vector2(400f, 800f);
