@@ -23,8 +23,8 @@ internal static partial class Scene
     internal static InAppController InApp;
     internal static Transform Canvas;
 
-    /// <summary>The data files in load order (GameDataFileLoader merges later entries of a known id into earlier ones).</summary>
-    private static readonly string[] s_dataFiles = { "PlayerStatesData", "ItemsData", "ActionsData", "ActivitiesData", "JobsData", "ObjectivesData", "EventsData", "ImpactsData" };
+    /// <summary>The data files in load order: the entities before the events, objectives and actions whose expressions read them.</summary>
+    private static readonly string[] s_dataFiles = { "PlayerStatesData", "ItemsData", "ActivitiesData", "JobsData", "ImpactsData", "EventsData", "ObjectivesData", "ActionsData" };
     private static readonly string[] s_screens = { "main", "items", "activities", "jobs", "objectives", "events", "bank", "online", "settings" };
     private static readonly Color s_row1 = new Color(0.3f, 0.6f, 0.9f), s_row2 = new Color(0.5f, 0.4f, 0.9f);
     private static readonly Color s_plus = new Color(0.2f, 0.8f, 0.2f), s_minus = new Color(0.9f, 0.2f, 0.2f);
