@@ -351,7 +351,7 @@ internal static partial class Scene
         Need<Button>(sell).targetGraphic = Need<Image>(sell);
         Set(e, "m_sellButton", sell.GetComponent<Button>());
         Set(e, "m_sellButtonText", MakeTmp("Text", sell.transform));
-        Set(e, "m_sellAllButton", TrButton("SellAll", go.transform, "sell_all"));
+        Set(e, "m_sellAllButton", TrButton("SellAll", go.transform, "sell_all", null, false));
         Set(e, "m_rightLine", MakeImage("RightLine", go.transform));
         return e;
     }
@@ -393,8 +393,8 @@ internal static partial class Scene
         GameObject go = Make("EventElement", Prefabs);
         EventElement e = Add<EventElement>(go);
         Set(e, "m_leftLine", MakeImage("LeftLine", go.transform));
-        Set(e, "m_dayText", MakeTmp("Day", go.transform));
         Set(e, "m_text", MakeTmp("Text", go.transform));
+        Set(e, "m_dayText", MakeTmp("Day", go.transform));
         Set(e, "m_rightLine", MakeImage("RightLine", go.transform));
         return e;
     }
