@@ -179,8 +179,8 @@ namespace UnityEngine
         public static string deviceUniqueIdentifier => Host.DeviceId ?? "device-" + Environment.MachineName;
     }
 
-    /// <summary>Kept in memory and in PlayerPrefs.json under Application.persistentDataPath, written at the end of
-    /// the frame that changed it, on Save and on quit.</summary>
+    /// <summary>Kept in memory and in PlayerPrefs.json under Application.persistentDataPath, which every change
+    /// writes.</summary>
     public static class PlayerPrefs
     {
         private class Store
@@ -193,7 +193,6 @@ namespace UnityEngine
         private static readonly object s_lock = new object();
         private static Store s_store;
         private static string s_path;
-        private static bool s_dirty;
 
         private static Store Prefs
         {
@@ -224,56 +223,27 @@ namespace UnityEngine
             lock (s_lock) return Prefs.Strings.TryGetValue(key, out string v) ? v : defaultValue;
         }
 
-        public static void SetInt(string key, int value)
-        {
-            lock (s_lock)
-            {
-                DeleteKey(key);
-                Prefs.Ints[key] = value;
-            }
-        }
+        public static void SetInt(string key, int value) => Change(key, p => p.Ints[key] = value);
 
-        public static void SetFloat(string key, float value)
-        {
-            lock (s_lock)
-            {
-                DeleteKey(key);
-                Prefs.Floats[key] = value;
-            }
-        }
+        public static void SetFloat(string key, float value) => Change(key, p => p.Floats[key] = value);
 
-        public static void SetString(string key, string value)
-        {
-            lock (s_lock)
-            {
-                DeleteKey(key);
-                Prefs.Strings[key] = value ?? string.Empty;
-            }
-        }
+        public static void SetString(string key, string value) => Change(key, p => p.Strings[key] = value ?? string.Empty);
+
+        public static void DeleteKey(string key) => Change(key, p => { });
 
         public static bool HasKey(string key)
         {
             lock (s_lock) return Prefs.Ints.ContainsKey(key) || Prefs.Floats.ContainsKey(key) || Prefs.Strings.ContainsKey(key);
         }
 
-        public static void DeleteKey(string key)
-        {
-            lock (s_lock)
-            {
-                Prefs.Ints.Remove(key);
-                Prefs.Floats.Remove(key);
-                Prefs.Strings.Remove(key);
-                s_dirty = true;
-            }
-        }
-
         public static void DeleteAll()
         {
             lock (s_lock)
             {
-                s_store = new Store();
-                s_path = Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
-                s_dirty = true;
+                Prefs.Ints.Clear();
+                Prefs.Floats.Clear();
+                Prefs.Strings.Clear();
+                Save();
             }
         }
 
@@ -281,22 +251,32 @@ namespace UnityEngine
         {
             lock (s_lock)
             {
-                if (!s_dirty || s_store == null)
+                if (s_store != null)
                 {
-                    return;
+                    Directory.CreateDirectory(Path.GetDirectoryName(s_path));
+                    File.WriteAllText(s_path, JsonConvert.SerializeObject(s_store, Formatting.Indented));
                 }
-                Directory.CreateDirectory(Path.GetDirectoryName(s_path));
-                File.WriteAllText(s_path, JsonConvert.SerializeObject(s_store, Formatting.Indented));
-                s_dirty = false;
             }
         }
 
-        /// <summary>Writes what changed and forgets the memory copy: the file is read again on next use.</summary>
+        /// <summary>A key holds one type: setting it drops the others.</summary>
+        private static void Change(string key, Action<Store> set)
+        {
+            lock (s_lock)
+            {
+                Prefs.Ints.Remove(key);
+                Prefs.Floats.Remove(key);
+                Prefs.Strings.Remove(key);
+                set(Prefs);
+                Save();
+            }
+        }
+
+        /// <summary>Forgets the memory copy: the file is read again on next use.</summary>
         internal static void Unload()
         {
             lock (s_lock)
             {
-                Save();
                 s_store = null;
             }
         }

@@ -51,6 +51,8 @@ namespace UnityEngine
             m_stack.Push(routine);
         }
 
+        internal bool WaitsFor(Coroutine other) => m_waitFor == other;
+
         internal bool Due
         {
             get
@@ -75,6 +77,7 @@ namespace UnityEngine
                 if (m_stack.Count == 0)
                 {
                     m_done = true;
+                    Scheduler.ResumeWaiters(this);
                     return;
                 }
                 IEnumerator top = m_stack.Peek();
@@ -170,6 +173,18 @@ namespace UnityEngine
                 if (c.m_owner == (object)owner && which(c))
                 {
                     c.m_done = true;
+                }
+            }
+        }
+
+        /// <summary>A coroutine that yielded the finished one goes on at once.</summary>
+        internal static void ResumeWaiters(Coroutine finished)
+        {
+            foreach (Coroutine c in s_coroutines.ToArray())
+            {
+                if (!c.m_done && c.WaitsFor(finished))
+                {
+                    c.Resume();
                 }
             }
         }

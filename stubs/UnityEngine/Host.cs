@@ -107,7 +107,6 @@ namespace UnityEngine
             Engine.ProcessDestroyQueue();
             Engine.Sweep();
             Input.s_keysDown.Clear();
-            PlayerPrefs.Save();
         }
 
         /// <summary>Simulated time: frames of the given length, without sleeping.</summary>
@@ -180,7 +179,7 @@ namespace UnityEngine
         }
 
         /// <summary>Tests: DestroyImmediate every object (no quit messages), and clear the Resources registry, the
-        /// clock, input, log handlers and the in-memory PlayerPrefs (written first, read again on next use).</summary>
+        /// clock, input, log handlers and the in-memory PlayerPrefs (read again from the file on next use).</summary>
         public static void Reset()
         {
             MainThread = Environment.CurrentManagedThreadId;
@@ -209,7 +208,6 @@ namespace UnityEngine
             s_quitDone = true;
             Engine.SendApplicationMessage("OnApplicationQuit", false);
             Debug.DispatchQueued();
-            PlayerPrefs.Save();
         }
         #endregion
 

@@ -135,7 +135,7 @@ namespace UnityEngine
         internal static readonly List<Transform> RootTransforms = new List<Transform>();
         private static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
         private static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
-        private static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
 
         #region Hierarchy
         internal static IEnumerable<GameObject> Roots
@@ -334,7 +334,7 @@ namespace UnityEngine
         /// below MonoBehaviour; the lookup is cached per type.</summary>
         internal static MethodInfo FindMethod(Type type, string name, int parameters)
         {
-            string key = type.AssemblyQualifiedName + "|" + name + "|" + parameters;
+            var key = (type, name, parameters);
             lock (s_methods)
             {
                 if (s_methods.TryGetValue(key, out MethodInfo cached))
