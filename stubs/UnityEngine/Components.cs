@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine: the built-in components the scripts hold (Camera, Canvas, CanvasGroup, Animator,
 // AudioSource, ParticleSystem, Collider2D) and RectTransformUtility. Nothing is drawn or heard: they keep their state.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     /// <summary>An orthographic camera over the fixed screen (10 world units high).</summary>
@@ -61,21 +59,15 @@ namespace UnityEngine
         public bool blocksRaycasts { get; set; } = true;
     }
 
-    /// <summary>Keeps the parameters it is given; there are no animation clips.</summary>
+    /// <summary>There are no animation clips: parameters change nothing.</summary>
     public sealed class Animator : Behaviour
     {
-        [System.NonSerialized] private readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
-
-        public string lastTrigger { get; private set; }
-
         public void SetTrigger(string name)
         {
-            lastTrigger = name;
         }
 
         public void SetFloat(string name, float value)
         {
-            m_floats[name] = value;
         }
 
         public void StopPlayback()
@@ -83,17 +75,15 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>There is no audio device: playing only counts.</summary>
+    /// <summary>There is no audio device: Play is silent.</summary>
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
         public float pitch { get; set; } = 1f;
         public bool playOnAwake { get; set; } = true;
-        public int playCount { get; private set; }
 
         public void Play()
         {
-            playCount++;
         }
     }
 
@@ -126,20 +116,18 @@ namespace UnityEngine
         }
 
         public MainModule main => new MainModule(this);
-        public bool isPlaying { get; private set; }
 
+        /// <summary>Nothing is drawn: emitting and playing change nothing.</summary>
         public void Emit(int count)
         {
         }
 
         public void Play(bool withChildren = true)
         {
-            isPlaying = true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
     }
 

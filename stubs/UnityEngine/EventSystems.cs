@@ -38,9 +38,6 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
         }
-
-        public Vector2 position { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     /// <summary>Base of the UI components.</summary>

@@ -48,8 +48,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
 
-        public int layer { get; set; }
-
         public bool CompareTag(string tag)
         {
             return this.tag == tag;
@@ -485,12 +483,6 @@ namespace UnityEngine
             set { m_localScale = value; }
         }
 
-        public Quaternion localRotation
-        {
-            get { return m_localRotation; }
-            set { m_localRotation = value; }
-        }
-
         public Quaternion rotation
         {
             get { return m_localRotation; }
@@ -525,18 +517,12 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         private Vector2 m_sizeDelta = new Vector2(100f, 100f);
-        private Vector2 m_pivot = new Vector2(0.5f, 0.5f);
+        private static readonly Vector2 s_pivot = new Vector2(0.5f, 0.5f);
 
         public Vector2 sizeDelta
         {
             get { return m_sizeDelta; }
             set { m_sizeDelta = value; }
-        }
-
-        public Vector2 pivot
-        {
-            get { return m_pivot; }
-            set { m_pivot = value; }
         }
 
         public Vector2 anchoredPosition
@@ -545,17 +531,17 @@ namespace UnityEngine
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
 
-        public Rect rect => new Rect(-m_pivot.x * m_sizeDelta.x, -m_pivot.y * m_sizeDelta.y, m_sizeDelta.x, m_sizeDelta.y);
+        public Rect rect => new Rect(-s_pivot.x * m_sizeDelta.x, -s_pivot.y * m_sizeDelta.y, m_sizeDelta.x, m_sizeDelta.y);
 
         /// <summary>The lower left corner relative to the anchor; setting it keeps the upper right corner.</summary>
         public Vector2 offsetMin
         {
-            get { return anchoredPosition - Vector2.Scale(m_sizeDelta, m_pivot); }
+            get { return anchoredPosition - Vector2.Scale(m_sizeDelta, s_pivot); }
             set
             {
                 Vector2 d = value - offsetMin;
                 m_sizeDelta -= d;
-                anchoredPosition += Vector2.Scale(d, Vector2.one - m_pivot);
+                anchoredPosition += Vector2.Scale(d, Vector2.one - s_pivot);
             }
         }
     }

@@ -333,7 +333,7 @@ namespace UnityEngine
             Input.mousePosition = cam != null ? cam.WorldToScreenPoint(target.transform.position)
                 : new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
             Input.s_pointerTarget = target;
-            var data = new PointerEventData(null) { position = Input.mousePosition, pointerPress = target };
+            var data = new PointerEventData(null);
             Input.s_mouseHeld = true;
             try
             {

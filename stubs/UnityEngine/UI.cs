@@ -14,7 +14,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private Material m_Material;
-        private Color m_tint = Color.white;
 
         public virtual Color color
         {
@@ -30,12 +29,9 @@ namespace UnityEngine.UI
 
         public RectTransform rectTransform => transform as RectTransform;
 
-        /// <summary>The tint a Selectable's transition gives (the renderer's colour, not color).</summary>
-        public Color tint => m_tint;
-
+        /// <summary>Tints the renderer, not color; nothing is drawn here.</summary>
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
         {
-            m_tint = targetColor;
         }
 
         public virtual void SetVerticesDirty()
