@@ -121,8 +121,9 @@ namespace UnityEngine
         }
 
         /// <summary>Real time: frames at the target frame rate (60 by default) with the real elapsed time; typed
-        /// lines, read on a background thread, are applied between frames, and "wait S" holds the following lines
-        /// back for S seconds while the frames go on. Ends on quit, Application.Quit or the end of input.</summary>
+        /// lines, read on a background thread, are applied between frames (from half a second on), and "wait S"
+        /// holds the following lines back for S seconds while the frames go on. Ends on quit, Application.Quit or
+        /// the end of input.</summary>
         public static void Run(TextReader input)
         {
             var lines = new ConcurrentQueue<string>();
@@ -144,7 +145,8 @@ namespace UnityEngine
             reader.Start();
 
             Stopwatch clock = Stopwatch.StartNew();
-            double last = 0, holdUntil = 0;
+            // The first half second runs frames only (the scene settles, as no player taps at once).
+            double last = 0, holdUntil = 0.5;
             while (!s_quitDone)
             {
                 double now = clock.Elapsed.TotalSeconds;
