@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using LS3ServerLib;
+using LS3Client;
 using System.Collections.Generic;
 using TMPro;
 
