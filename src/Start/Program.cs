@@ -34,6 +34,8 @@ internal static class Program
 
         Scene.Build(port);
         Host.Run(Console.In);
+        // The player ends with the process, threads still running (the client's reconnect loop) included.
+        Environment.Exit(0);
         return 0;
     }
 

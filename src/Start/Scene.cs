@@ -10,7 +10,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>The one menu MenuController stacks: shortcuts to the screens the footer ends with.</summary>
+/// <summary>The one menu MenuController stacks: shortcuts to the screens the footer ends with, and restoring purchases.</summary>
 internal class GameMenu : MenuBehaviour { }
 
 internal static partial class Scene
@@ -54,7 +54,7 @@ internal static partial class Scene
         screenFader.m_backgroundImg = Add<BackgroundImage>(Make<RawImage>("Background", fader.transform).gameObject);
         Add<FaderMask>(MakeImage("Mask", fader.transform).gameObject);
         Make<AdController>("AdController", managers);
-        Make<Purchaser>("Purchaser", managers);
+        Purchaser purchaser = Make<Purchaser>("Purchaser", managers);
         InApp = Make<InAppController>("InAppController", managers);
         Impacts impacts = Make<Impacts>("Impacts", managers);
         MenuController menus = Make<MenuController>("MenuController", managers);
@@ -162,6 +162,7 @@ internal static partial class Scene
         Label("Title", gameMenu.transform, "menu");
         foreach (string name in new[] { "objectives", "events", "online", "settings" })
             TrButton("Menu" + Cap(name), gameMenu.transform, name, () => { MenuController.CloseAll(); screens.SetScreen(name); });
+        TrButton("RestorePurchases", gameMenu.transform, "restore_purchases", purchaser.RestorePurchases);
         menus.MenusParent = menusParent;
         menus.FooterUIParent = footer;
         menus.CloseButton = TrButton("MenuClose", menusParent, "close", menus.CloseButtonPress);
