@@ -105,7 +105,10 @@ internal static partial class Scene
         }
         Transform footer = Make("Footer", canvas).transform;
         foreach (string name in s_screens)
-            TrButton<MultiImageButton>("Screen" + Cap(name), footer, name, () => screens.SetScreen(name));
+        {
+            MultiImageButton button = TrButton<MultiImageButton>("Screen" + Cap(name), footer, name, () => screens.SetScreen(name));
+            button.m_graphics = button.GetComponentsInChildren<Graphic>(true);
+        }
         TrButton("MenuOpen", footer, "menu", () => menus.Open("GameMenu"));
         #endregion
 
