@@ -19,8 +19,9 @@ internal static partial class Scene
     static partial void BuildOnline(Transform onlineScreen);
     static partial void BuildSettings(Transform settingsScreen);
 
-    /// <summary>The scene's InAppController, which the bank's purchase buttons call.</summary>
+    /// <summary>Scene objects the other parts of the start wire to: the InAppController, the UI root.</summary>
     internal static InAppController InApp;
+    internal static Transform Canvas;
 
     /// <summary>The data files in load order: the entities before the events, objectives and actions whose expressions read them.</summary>
     private static readonly string[] s_dataFiles = { "PlayerStatesData", "ItemsData", "ActivitiesData", "JobsData", "ImpactsData", "EventsData", "ObjectivesData", "ActionsData" };
@@ -34,7 +35,7 @@ internal static partial class Scene
         camera.tag = "MainCamera";
         Add<Camera>(camera);
         Transform managers = Make("Managers", null, false).transform;
-        Transform canvas = Make("Canvas", null, false).transform;
+        Transform canvas = Canvas = Make("Canvas", null, false).transform;
 
         #region Managers
         // The strings first: loading the save raises notifications, which are translated.
