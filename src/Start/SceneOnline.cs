@@ -165,9 +165,10 @@ internal static partial class Scene
         bubble.firstBorderColor = s_row1;
         bubble.secondBorderColor = s_row2;
         Set(bubble, "m_selfColor", new Color(0.2f, 0.3f, 0.8f));
-        bubble.Alien = SexIcon("Alien", go.transform, "alien");
-        bubble.Male = SexIcon("Male", go.transform, "male");
-        bubble.Female = SexIcon("Female", go.transform, "female");
+        // Hidden until SetSex shows one.
+        bubble.Alien = SexIcon("Alien", go.transform, "alien", false);
+        bubble.Male = SexIcon("Male", go.transform, "male", false);
+        bubble.Female = SexIcon("Female", go.transform, "female", false);
         return bubble;
     }
 
@@ -218,9 +219,10 @@ internal static partial class Scene
     }
 
     /// <summary>A player's sex icon, with its word so the text screen shows which one is on.</summary>
-    private static Image SexIcon(string name, Transform parent, string id)
+    private static Image SexIcon(string name, Transform parent, string id, bool active = true)
     {
         Image icon = MakeImage(name, parent);
+        icon.gameObject.SetActive(active);
         Label(name + "Text", icon.transform, id);
         return icon;
     }

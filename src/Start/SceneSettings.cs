@@ -66,7 +66,7 @@ internal static partial class Scene
         // Shown once the player owns a time machine (EnableOnRequirement hides it until then).
         GameObject notes = Make("SettingsNotes", settingsScreen);
         Add<EnableOnRequirement>(Label("TimeMachineNote", notes.transform, "time_machine_note").gameObject).Requirement =
-            "item.time_machine.count greater 0";
+            "item.time_machine.count > 0";
 
         #region On every screen
         GameObject services = Make("Services", Canvas);
