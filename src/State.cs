@@ -1,7 +1,8 @@
 /// <summary>
 /// A named float value of the player, an entity, an event, an impact or an objective. Setting
-/// Value remembers the old one in PreviousValue and raises OnStateChanged, even when the new value
-/// equals the old one.
+/// Value to a new value remembers the old one in PreviousValue and raises OnStateChanged; setting
+/// the value it already holds changes nothing (Entity.UpdateExperience caps experience by setting
+/// it, which would otherwise call itself again).
 /// </summary>
 public class State
 {
@@ -40,6 +41,8 @@ public class State
         get { return m_value; }
         set
         {
+            if (m_value == value)
+                return;
             PreviousValue = m_value;
             m_value = value;
             OnStateChanged?.Invoke(this);
