@@ -34,6 +34,26 @@ public sealed class GameFixture : IDisposable
         Host.Output = Screen;
         Scene.Build(Server.Port);
         Wait(2f);
+        Settle();
+    }
+
+    /// <summary>
+    /// Closes what a test may have left open (pop-ups fade the screen in and pause the game) and turns
+    /// the falling-coins chance off, so the next test starts from a playable main screen.
+    /// </summary>
+    public void Settle()
+    {
+        var coins = MonoBehaviourSingleton<FallingCoins>.Instance;
+        coins.GameChance = 0f;
+        coins.StopGame();
+        foreach (string close in new[] { "GreatClose", "DailyBonusClose", "OfflineIncomeClose", "UpdateClose", "ConfirmNo", "ChatActionsClose", "PlayerInfoClose", "BanClose", "TopClose", "ChatClose", "BankClose", "MenuClose", "Unpause" })
+        {
+            if (GameObject.Find(close) != null)
+                Host.Execute("click " + close);
+        }
+        GameController.Instance.UnPause();
+        Host.Execute("click ScreenMain");
+        Wait(0.5f);
     }
 
     public void Wait(float seconds) => Host.Advance(seconds);
