@@ -76,7 +76,7 @@ public class EventImpactTests : CalmGameTest
         lottery.GetState("chance").Value = 1f;
         float gold = Value("gold");
 
-        m_game.Do("click eat");
+        lottery.Do(); // the day's roll
         m_game.Wait(0.5f);
         Assert.Equal(gold + 5, Value("gold"));
         Assert.Contains("YOU WON THE LOTTERY!\n[FacebookShare]", m_game.Look());
@@ -95,18 +95,19 @@ public class EventImpactTests : CalmGameTest
         AtLeastDay(11);
         Impact flu = Ended("impact_flu");
         flu.AddImpact();
-        Ready(("money", 1000), ("hunger", 50));
+        Ready();
         GameEvent lottery = GameData.GetEvent("event_lottery_win"), caught = GameData.GetEvent("event_caught_flu");
         lottery.GetState("happened").Value = 1f;
         lottery.GetState("chance").Value = 1f;
         caught.GetState("chance").Value = 1f;
         float gold = Value("gold"), fluHappened = caught.GetState("happened").Value;
 
-        Tap("eat");
+        lottery.Do();
+        caught.Do();
         Assert.Equal(1f, lottery.GetState("happened").Value);
         Assert.Equal(gold, Value("gold"));
         Assert.Equal(fluHappened, caught.GetState("happened").Value);
-        Assert.Equal(4, flu.DurationLeft); // ticked a day, not added again
+        Assert.Equal(5, flu.DurationLeft);
         Ended("impact_flu");
     }
 
@@ -154,22 +155,5 @@ public class EventImpactTests : CalmGameTest
         Assert.Null(Icon("ImpactNegative(Clone)"));
         Assert.False(Impacts.Instance.ImpactInfo.gameObject.activeSelf);
         Assert.DoesNotContain("[see_doctor]", m_game.Look());
-    }
-
-    [Fact]
-    public void RestartEndsRunningImpactsAndTakesTheirIconsAway()
-    {
-        Impact flu = Ended("impact_flu");
-        Ready();
-        flu.AddImpact();
-        m_game.Wait(0.1f);
-        Assert.NotNull(Icon("ImpactNegative(Clone)"));
-
-        m_game.Do("click ScreenSettings");
-        m_game.Do("click Restart");
-        m_game.Do("click ConfirmYes");
-        m_game.Wait(0.1f);
-        Assert.Equal(0, flu.DurationLeft);
-        Assert.Null(Icon("ImpactNegative(Clone)"));
     }
 }

@@ -11,47 +11,47 @@ public class IncomeBonusTests : CalmGameTest
     {
     }
 
-    /// <summary>Taps earn_some_money every 0.2 s for about six seconds (a bonus run's rate is measured after five).</summary>
-    private int TapFast()
+    private const int c_fastTaps = 30;
+
+    /// <summary>Taps earn_some_money every 0.2 s for six seconds (a bonus run measures its tap rate after five).</summary>
+    private void TapFast()
     {
-        int taps = 30;
-        for (int i = 0; i < taps; i++)
+        for (int i = 0; i < c_fastTaps; i++)
         {
             GameFixture.SetValue("energy", 100);
             GameFixture.SetValue("hunger", 100);
             Tap("earn_some_money");
             m_game.Wait(0.15f);
         }
-        return taps;
+    }
+
+    /// <summary>What a day does to money by itself (owned things), the bonus run of an earlier tap over first.</summary>
+    private float MoneyOfADay()
+    {
+        Ready(("energy", 100), ("hunger", 100));
+        m_game.Wait(5f);
+        float money = Value("money");
+        GameController.Instance.DayTick();
+        return Value("money") - money;
     }
 
     [Fact]
     public void FastTappingPaysABonusWhenTheTapsStop()
     {
-        Ready(("energy", 100), ("hunger", 100));
-        m_game.Wait(5f); // a run of an earlier tap ends
-        float money = Value("money");
-        GameController.Instance.DayTick();
-        float day = Value("money") - money;
-
-        money = Value("money");
-        int taps = TapFast();
+        float day = MoneyOfADay(), money = Value("money");
+        TapFast();
         Assert.Contains("FAST TAP BONUS", m_game.Look());
         m_game.Wait(5f);
-        Assert.True(Value("money") - money > taps * (20 + day) + 20, "no bonus paid");
+        Assert.True(Value("money") - money > c_fastTaps * (20 + day) + 20, "no bonus paid");
     }
 
     [Fact]
     public void LoneTapAfterAFastRunPaysNoBonus()
     {
-        Ready(("energy", 100), ("hunger", 100));
+        // A new run starts at x1; the rate measured in an ended run must not raise it.
+        Ready();
         TapFast();
-        m_game.Wait(5f);
-        float money = Value("money");
-        GameController.Instance.DayTick();
-        float day = Value("money") - money;
-
-        money = Value("money");
+        float day = MoneyOfADay(), money = Value("money");
         Tap("earn_some_money");
         m_game.Wait(5f);
         Assert.Equal(money + 20 + day, Value("money"));
@@ -60,6 +60,7 @@ public class IncomeBonusTests : CalmGameTest
     [Fact]
     public void LeavingTheMainScreenKeepsOneFastTapHandler()
     {
+        // Each handler counts every tap into the bonus sum and the tap rate.
         Ready();
         GameAction earn = GameData.GetAction("earn_some_money");
         int handlers = earn.OnAction.GetInvocationList().Count(d => d.Target is EarnMoneyBonus);

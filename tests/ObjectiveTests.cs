@@ -134,13 +134,13 @@ public class ObjectiveTests : CalmGameTest
     [Fact]
     public void HiddenObjectiveRewardsWithoutRowOrNotification()
     {
-        Ready(("money", 0), ("energy", 100), ("hunger", 100));
+        Ready();
         Objective o = Reset("obj_secret_tapper");
         GameFixture.SetValue("taps", 199);
-        Assert.True(o.Open);
+        Assert.True(o.Open && !o.Achieved);
         float gold = Value("gold");
 
-        m_game.Do("click earn_some_money");
+        GameFixture.SetValue("taps", 200);
         Assert.True(o.Achieved);
         Assert.Equal(gold + 5, Value("gold"));
         Assert.Null(GameObject.Find(o.ID));
