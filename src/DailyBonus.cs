@@ -41,6 +41,7 @@ public class DailyBonus : MonoBehaviour
             // Both dates are truncated to local midnight, so the span is always a whole number of
             // days.
             m_currentDate = t.Value.Date;
+            m_dayInRow = 1;
             var lastSession = ObscuredPrefs.GetString(m_timePrefName, string.Empty);
             if (lastSession != string.Empty)
             {

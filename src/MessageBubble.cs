@@ -176,8 +176,8 @@ public class MessageBubble : MonoBehaviour
     // breaks a line
     public static int BreakLine (string text, int pos, int max)
     {
-        // find last whitespace in line
-        int i = max - 1;
+        // find last whitespace in line, or just after it, where the line fills the width
+        int i = max;
 
         while (i >= 0 && !char.IsWhiteSpace (text [pos + i])) {
             i--;

@@ -70,13 +70,16 @@ public class PurchaseTests
         float gold = GameFixture.Value("gold");
         try
         {
+            Host.Platform = RuntimePlatform.Android;
             Pay(Receipt("no order here"));
+            Host.Platform = RuntimePlatform.LinuxPlayer;
             Assert.Equal(1f, Count("item_black_mark"));
             Assert.Equal(1, ObscuredPrefs.GetInt("FalseInAppDetected", 0));
             Assert.Equal(gold, GameFixture.Value("gold"));
         }
         finally
         {
+            Host.Platform = RuntimePlatform.LinuxPlayer;
             AdController.Instance.AllowAD = true;
             m_game.Settle();
         }

@@ -48,7 +48,7 @@ namespace UnityEngine
         /// <summary>Raised on the main thread; messages logged on other threads arrive at the next frame.</summary>
         public static event LogCallback logMessageReceived;
 
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static RuntimePlatform platform => Host.Platform;
         public static bool isEditor => false;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static string installerName => null;

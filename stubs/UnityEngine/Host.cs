@@ -35,6 +35,8 @@ namespace UnityEngine
         public static string DeviceId;
         public static string Version;
         public static TextWriter Output = Console.Out;
+        /// <summary>Application.platform: a desktop player; a test may take another platform's branch.</summary>
+        public static RuntimePlatform Platform = RuntimePlatform.LinuxPlayer;
 
         /// <summary>The thread that runs the frames (log handlers are raised on it).</summary>
         internal static int MainThread = Environment.CurrentManagedThreadId;
