@@ -103,14 +103,17 @@ public class EntityTests
         using (PlayKit.Quiet())
         {
             PlayKit.Needs(50f);
-            Set("money", 100f);
+            Set("money", 700f);
             m_game.Tap("CategoryShop");
             m_game.Tap("take_job_courier");
             m_game.Tap("CategoryGeneral");
             Assert.Contains("[ask_for_promotion] (disabled)", m_game.Look());
 
-            Player.Instance.AddItem("item_bike");
-            GameController.Instance.UpdateGame();
+            m_game.Tap("Quit_job_courier");
+            m_game.Tap("CategoryShop");
+            m_game.Tap("buy_bike");
+            m_game.Tap("take_job_courier");
+            m_game.Tap("CategoryGeneral");
             Assert.Contains("[ask_for_promotion]\n", m_game.Look());
             float gold = V("gold"), money = V("money");
             m_game.Tap("ask_for_promotion");
@@ -121,6 +124,30 @@ public class EntityTests
             string screen = m_game.Look();
             Assert.Contains("P O S T :   S E N I O R   C O U R I E R", screen);
             Assert.DoesNotContain("[ask_for_promotion]", screen);
+        }
+        PlayKit.Needs(50f);
+    }
+
+    [Fact]
+    public void APromotionIsOfferedAgainOnceTheRetakenJobsRequirementHolds()
+    {
+        m_game.Settle();
+        using (PlayKit.Quiet())
+        {
+            PlayKit.Needs(50f);
+            Player.Instance.AddItem("item_bike");
+            Player.Instance.AddJob("job_courier");
+            GameController.Instance.UpdateGame();
+            m_game.Tap("ask_for_promotion");
+            Assert.Equal(2, Player.Instance.CurrentJob.Level());
+            m_game.Tap("Quit_job_courier");
+            Player.Instance.RemoveItem("item_bike");
+
+            Player.Instance.AddJob("job_courier");
+            Assert.Contains("[ask_for_promotion] (disabled)", m_game.Look());
+            Player.Instance.AddItem("item_bike");
+            GameController.Instance.UpdateGame();
+            Assert.Contains("[ask_for_promotion]\n", m_game.Look());
         }
         PlayKit.Needs(50f);
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -45,7 +46,7 @@ public class RuleTests
         {
             GameDataFileLoader.Init(new[] { new TextAsset(c_actions.Replace('\'', '"')) { name = "RuleTestActions" } });
             s_actions = new Dictionary<string, GameAction>();
-            foreach (string id in new[] { "rules_words", "rules_kinds", "rules_add", "rules_remove", "rules_levelup", "rules_setlevel", "rules_gym" })
+            foreach (string id in GameData.Actions.Keys.Where(id => id.StartsWith("rules_")).ToList())
             {
                 s_actions[id] = GameData.Actions[id];
                 GameData.Actions.Remove(id);
@@ -227,27 +228,25 @@ public class RuleTests
     }
 
     [Fact]
-    public void LevelBlockedByItsRequirementCapsExperienceUntilTheRequirementHolds()
+    public void ALevelBlockedByItsRequirementCapsExperienceUntilTheRequirementHolds()
     {
         m_game.Settle();
-        var blocked = new Activity("rules_blocked");
-        var first = new Entity.LevelData { requireExperience = 0f };
-        first.AddLevelUpRequirement(new Requirement((GameExpression)"player.days_to_die > 50"));
-        blocked.AddLevelData(first);
-        blocked.AddLevelData(new Entity.LevelData { requireExperience = 10f });
-        blocked.AddLevelData(new Entity.LevelData { requireExperience = 20f });
-        blocked.IncreaseCount();
-        Set("days_to_die", 5f);
+        using (PlayKit.Quiet())
+        {
+            PlayKit.Needs(50f);
+            Player.Instance.AddJob("job_courier");
+            Job courier = Player.Instance.CurrentJob;
 
-        blocked.Experience = 25f;
-        Assert.Equal(1, blocked.Level());
-        Assert.Equal(10f, blocked.Experience);
+            courier.Experience = 100f;              // level 2 takes 40 and a bike
+            Assert.Equal(1, courier.Level());
+            Assert.Equal(40f, courier.Experience);
 
-        Set("days_to_die", 60f);
-        blocked.Experience += 15f;
-        Set("days_to_die", 5f);
-        Assert.Equal(3, blocked.Level());
-        Assert.Equal(25f, blocked.Experience);
+            Player.Instance.AddItem("item_bike");
+            courier.Experience += 10f;
+            Assert.Equal(2, courier.Level());
+            Assert.Equal(50f, courier.Experience);
+        }
+        PlayKit.Needs(50f);
     }
 
     [Fact]
