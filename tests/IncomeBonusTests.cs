@@ -128,4 +128,19 @@ public class IncomeBonusTests : CalmGameTest
         Assert.Equal(money + 20, Value("money"));
         Assert.True(Interactable("WatchVideo"));
     }
+
+    [Fact]
+    public void FastTappingRightAfterARestartPaysAFullRunsBonus()
+    {
+        Ready();
+        m_game.Wait(5f); // a restart with no bonus run going
+        m_game.Do("click ScreenSettings");
+        m_game.Do("click Restart");
+        m_game.Do("click ConfirmYes");
+        float day = MoneyOfADay(), money = Value("money");
+        TapFast();
+        m_game.Wait(5f);
+        float bonus = Value("money") - money - c_fastTaps * (20 + day);
+        Assert.True(bonus > c_fastTaps * 10, "bonus " + bonus);
+    }
 }
