@@ -49,6 +49,11 @@ public class EarnMoneyBonus : MonoBehaviour
         m_earnMoneyAction.OnAction += OnAction;
     }
 
+    private void OnDisable()
+    {
+        m_earnMoneyAction.OnAction -= OnAction;
+    }
+
     private void GameRestartHandler()
     {
         if(m_progressView)
@@ -60,6 +65,7 @@ public class EarnMoneyBonus : MonoBehaviour
         m_multiplier = 0f;
         m_moneySum = 0;
         Finish();
+        m_multiplier = 1;
     }
 
     private void Update()
@@ -113,6 +119,7 @@ public class EarnMoneyBonus : MonoBehaviour
             m_timeCountdown = m_timeCountdownDefault;
             m_timePassed = 0f;
             m_clicks = 0f;
+            m_clicksPerSecond = 0f;
 
             CancelInvoke("FiveSeconds");
             ParticleSystem.MainModule main = m_particleSystem.main;

@@ -164,11 +164,12 @@ public class Impact
         }
     }
     /// <summary>
-    /// Called again when a data file repeats this id, which resets the remaining time to zero and
-    /// subscribes the save handlers once more.
+    /// Called again when a data file repeats this id, which ends a running impact, resets the
+    /// remaining time to zero and subscribes the save handlers once more.
     /// </summary>
     public void InitBasicStates()
     {
+        if (GetState("duration_left") != null) DurationLeft = 0;
         var durationLeftState = new State("duration_left", 0);
         AddState(durationLeftState, true);
         SaveGameSystem.OnSave += OnSave;
