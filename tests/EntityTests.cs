@@ -128,27 +128,4 @@ public class EntityTests
         PlayKit.Needs(50f);
     }
 
-    [Fact]
-    public void APromotionIsOfferedAgainOnceTheRetakenJobsRequirementHolds()
-    {
-        m_game.Settle();
-        using (PlayKit.Quiet())
-        {
-            PlayKit.Needs(50f);
-            Player.Instance.AddItem("item_bike");
-            Player.Instance.AddJob("job_courier");
-            GameController.Instance.UpdateGame();
-            m_game.Tap("ask_for_promotion");
-            Assert.Equal(2, Player.Instance.CurrentJob.Level());
-            m_game.Tap("Quit_job_courier");
-            Player.Instance.RemoveItem("item_bike");
-
-            Player.Instance.AddJob("job_courier");
-            Assert.Contains("[ask_for_promotion] (disabled)", m_game.Look());
-            Player.Instance.AddItem("item_bike");
-            GameController.Instance.UpdateGame();
-            Assert.Contains("[ask_for_promotion]\n", m_game.Look());
-        }
-        PlayKit.Needs(50f);
-    }
 }

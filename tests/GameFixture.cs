@@ -34,6 +34,9 @@ public sealed class GameFixture : IDisposable
         Host.Output = Screen;
         Scene.Build(Server.Port);
         Wait(2f);
+        // The server's first answers bring pop-ups of their own: the nickname form, then the daily bonus.
+        Online.EnsureNamed(this);
+        WaitUntil(() => GameObject.Find("DailyBonusClose") != null);
         Settle();
     }
 
@@ -45,12 +48,14 @@ public sealed class GameFixture : IDisposable
     {
         var coins = MonoBehaviourSingleton<FallingCoins>.Instance;
         coins.GameChance = 0f;
-        coins.StopGame();
+        if (coins.Content.activeSelf)
+            coins.StopGame();
         foreach (string close in new[] { "GreatClose", "DailyBonusClose", "OfflineIncomeClose", "UpdateClose", "ConfirmNo", "ChatActionsClose", "PlayerInfoClose", "BanClose", "TopClose", "ChatClose", "BankClose", "MenuClose", "Unpause" })
         {
             if (GameObject.Find(close) != null)
                 Host.Execute("click " + close);
         }
+        ScreenFader.Instance.FadeOut();
         GameController.Instance.UnPause();
         Host.Execute("click ScreenMain");
         Wait(0.5f);

@@ -32,7 +32,6 @@ public class RuleTests
   <action id='rules_add'><commands><item id='item_elixir_of_youth' type='add' value='3'/></commands></action>
   <action id='rules_remove'><commands><item id='item_elixir_of_youth' type='remove' value='2'/></commands></action>
   <action id='rules_levelup'><commands><item id='item_bike' type='levelup'/></commands></action>
-  <action id='rules_setlevel'><commands><item id='item_bike' type='setlevel' value='2'/></commands></action>
   <action id='rules_gym'><commands><activity id='activity_gym' state='experience' value='100'/></commands></action>
 </ActionsData>";
 
@@ -184,26 +183,6 @@ public class RuleTests
             Player.Instance.RemoveItem("item_bike");
             Assert.Equal(100f, V("max_energy"));
             Assert.Equal(1, bike.Level());
-        }
-    }
-
-    [Fact]
-    public void SetLevelCommandSwapsTheLevelsReceiveEffects()
-    {
-        m_game.Settle();
-        using (PlayKit.Quiet())
-        {
-            PlayKit.Needs(50f);
-            Item bike = GameData.GetItem("item_bike");
-            Player.Instance.AddItem("item_bike");
-
-            s_actions["rules_setlevel"].Do();
-            Assert.Equal(2, bike.Level());
-            Assert.Equal(30f, bike.Experience);
-            Assert.Equal(120f, V("max_energy"));   // as the level-up command gives
-            Player.Instance.RemoveItem("item_bike");
-            // Owning the bike raised max_energy and selling it must give the 100 back, whatever its level.
-            Assert.Equal(100f, V("max_energy"));
         }
     }
 

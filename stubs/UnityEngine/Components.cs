@@ -54,7 +54,15 @@ namespace UnityEngine
 
     public sealed class CanvasGroup : Behaviour
     {
-        public float alpha { get; set; } = 1f;
+        private float m_alpha = 1f;
+
+        /// <summary>Kept within 0..1, as Unity does.</summary>
+        public float alpha
+        {
+            get { return m_alpha; }
+            set { m_alpha = Mathf.Clamp01(value); }
+        }
+
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
     }
