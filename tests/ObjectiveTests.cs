@@ -13,25 +13,12 @@ using Xunit;
 /// </summary>
 public abstract class CalmGameTest : IDisposable
 {
-    private static bool s_registerSeen;
     protected readonly GameFixture m_game;
     private readonly Dictionary<GameEvent, float> m_chances = new Dictionary<GameEvent, float>();
 
     protected CalmGameTest(GameFixture game)
     {
         m_game = game;
-        if (!s_registerSeen)
-        {
-            s_registerSeen = true;
-            // The server's first answers bring pop-ups at moments of their own, once the game is not paused: the
-            // nickname (register) and, 5 s after the server's time, the daily bonus. Let them come and close them.
-            game.Settle();
-            game.WaitUntil(() => GameObject.Find("NicknameInput") != null || !string.IsNullOrEmpty(LoginController.GetName()), 3f);
-            ScreenFader.Instance.FadeOut();
-            GameController.Instance.UnPause();
-            game.Wait(6f);
-            game.Settle();
-        }
         foreach (GameEvent e in GameData.Events.Values.Where(e => e.IsRandom))
         {
             m_chances[e] = e.GetState("chance").Value;
@@ -45,9 +32,6 @@ public abstract class CalmGameTest : IDisposable
         foreach (var (state, value) in states)
             GameFixture.SetValue(state, value);
         m_game.Settle();
-        // The nickname pop-up leaves the fader on, which would swallow the next fade-in (and its pause).
-        ScreenFader.Instance.FadeOut();
-        GameController.Instance.UnPause();
         m_game.Do("click CategoryGeneral");
     }
 

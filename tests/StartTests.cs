@@ -14,8 +14,8 @@ public class StartTests
     public void StartShowsHeaderAndActionsInEnglish()
     {
         string screen = m_game.Look();
-        Assert.Contains("GOLD", screen);
-        Assert.Contains("DAY", screen);
-        Assert.Contains("[earn_some_money]", screen);
+        foreach (string shown in new[] { "GOLD", "DAY", "ENERGY", "MOOD", "HUNGER", "General", "[earn_some_money]", "E A R N   S O M E   M O N E Y" })
+            Assert.Contains(shown, screen);
+        Assert.Same(GameController.Instance.Dark, GameController.Instance.CurrentColorScheme);
     }
 }
