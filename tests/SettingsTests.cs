@@ -111,7 +111,7 @@ public class SettingsTests : CalmGameTest
         Assert.DoesNotContain("[earn_some_money]", m_game.Look());
 
         m_game.Do("click MenuOpen");
-        MenuController.Instance.Open("GameMenu"); // the menu on top again: not stacked twice
+        MenuController.Instance.Open("MenuBehaviour"); // the menu on top again: not stacked twice
         string menu = m_game.Look();
         Assert.Contains("[MenuClose]", menu);
         Assert.DoesNotContain("[ScreenMain]", menu);
