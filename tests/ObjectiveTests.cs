@@ -14,16 +14,11 @@ using Xunit;
 public abstract class CalmGameTest : IDisposable
 {
     protected readonly GameFixture m_game;
-    private readonly Dictionary<GameEvent, float> m_chances = new Dictionary<GameEvent, float>();
+    private readonly IDisposable m_quiet = PlayKit.Quiet();
 
     protected CalmGameTest(GameFixture game)
     {
         m_game = game;
-        foreach (GameEvent e in GameData.Events.Values.Where(e => e.IsRandom))
-        {
-            m_chances[e] = e.GetState("chance").Value;
-            e.GetState("chance").Value = 0f;
-        }
     }
 
     /// <summary>Sets player states, then settles what they set off (an achieved objective's pop-up).</summary>
@@ -51,8 +46,7 @@ public abstract class CalmGameTest : IDisposable
 
     public void Dispose()
     {
-        foreach (KeyValuePair<GameEvent, float> c in m_chances)
-            c.Key.GetState("chance").Value = c.Value;
+        m_quiet.Dispose();
         m_game.Settle();
     }
 }
