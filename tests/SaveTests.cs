@@ -22,6 +22,8 @@ public class SaveTests
 
     private static readonly Regex s_money = new Regex(@"^\$[\d,]+$");
 
+    private static readonly Regex s_impactIcon = new Regex(@"\[Impact(Positive|Negative)\(Clone\)\]\n  [+-]\n");
+
     private readonly string m_data = Directory.CreateTempSubdirectory("save-test").FullName;
 
     private static int FreePort()
@@ -82,7 +84,11 @@ public class SaveTests
             money = money < 0 ? int.Parse(lines[0].Substring(1).Replace(",", "")) : money;
             // Open objectives are listed first at the start, but a row opened in play stays where it was.
             IEnumerable<string> rows = screens[i - 1] == "ScreenObjectives" ? lines.Skip(1).OrderBy(l => l, StringComparer.Ordinal) : lines.Skip(1);
-            shown.AppendLine(string.Join("\n", rows));
+            // The header's impact icons stand in the order their impacts started, which a load does not keep
+            // (a random flu may start before or after the party's good mood): they are compared in sorted order.
+            string page = string.Join("\n", rows) + "\n";
+            var icons = s_impactIcon.Matches(page).Select(m => m.Value).OrderBy(v => v, StringComparer.Ordinal);
+            shown.Append(s_impactIcon.Replace(page, "")).AppendLine(string.Concat(icons));
         }
         return shown.ToString();
     }
