@@ -378,31 +378,21 @@ namespace UnityEngine
         {
             foreach (GameObject go in Engine.Hierarchy(true))
             {
-                var field = go.name == name ? go.GetComponent<InputField>() : null;
-                var tmpField = go.name == name ? go.GetComponent<TMP_InputField>() : null;
-                if (field == null && tmpField == null)
+                var field = go.name == name ? go.GetComponent<InputFieldBase>() : null;
+                if (field == null)
                 {
                     continue;
                 }
-                if (!((Selectable)field ?? tmpField).IsInteractable())
+                if (!field.IsInteractable())
                 {
                     Output.WriteLine("type: '" + name + "' is not interactable");
                     return;
                 }
                 try
                 {
-                    if (field != null)
-                    {
-                        field.m_focused = true;
-                        field.text = text;
-                        field.onEndEdit.Invoke(field.text);
-                    }
-                    else
-                    {
-                        tmpField.m_focused = true;
-                        tmpField.text = text;
-                        tmpField.onEndEdit.Invoke(tmpField.text);
-                    }
+                    field.m_focused = true;
+                    field.text = text;
+                    field.onEndEdit.Invoke(field.text);
                 }
                 catch (Exception e)
                 {
@@ -410,14 +400,7 @@ namespace UnityEngine
                 }
                 finally
                 {
-                    if (field != null)
-                    {
-                        field.m_focused = false;
-                    }
-                    if (tmpField != null)
-                    {
-                        tmpField.m_focused = false;
-                    }
+                    field.m_focused = false;
                 }
                 return;
             }
@@ -492,14 +475,12 @@ namespace UnityEngine
                     return "[" + go.name + ": " + (t.isOn ? "on" : "off") + "]" + disabled;
                 case Button _:
                     return "[" + go.name + "]" + disabled;
-                case InputField f:
-                    return "[" + go.name + ": \"" + f.text + "\"]" + disabled;
-                case TMP_InputField f:
+                case InputFieldBase f:
                     return "[" + go.name + ": \"" + f.text + "\"]" + disabled;
                 case Text t:
-                    return go.transform.parent?.GetComponent<InputField>()?.textComponent == t ? null : s_richText.Replace(t.text, "");
+                    return go.transform.parent?.GetComponent<InputFieldBase>()?.shownText == t ? null : s_richText.Replace(t.text, "");
                 case TMP_Text t:
-                    return go.transform.parent?.GetComponent<TMP_InputField>()?.textComponent == t ? null : s_richText.Replace(t.text, "");
+                    return go.transform.parent?.GetComponent<InputFieldBase>()?.shownText == t ? null : s_richText.Replace(t.text, "");
                 default:
                     return null;
             }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: TextMesh Pro (TMP_Text, TextMeshProUGUI, TMP_InputField).
+// Stand-in for the Unity engine: TextMesh Pro (TMP_Text, TextMeshProUGUI, TMP_InputField on the shared InputFieldBase).
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -21,44 +21,10 @@ namespace TMPro
     {
     }
 
-    /// <summary>As UnityEngine.UI.InputField: text raises onValueChanged when it changes; the host's type command
-    /// then raises onEndEdit.</summary>
-    public class TMP_InputField : Selectable
+    /// <summary>As UnityEngine.UI.InputField, shown on a TMP_Text.</summary>
+    public class TMP_InputField : InputFieldBase
     {
-        [Serializable]
-        public class OnChangeEvent : UnityEvent<string>
-        {
-        }
-
-        [Serializable]
-        public class SubmitEvent : UnityEvent<string>
-        {
-        }
-
-        [SerializeField] private string m_Text = string.Empty;
         [SerializeField] private TMP_Text m_TextComponent;
-        [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [NonSerialized] internal bool m_focused;
-
-        public string text
-        {
-            get { return m_Text; }
-            set
-            {
-                value = value ?? string.Empty;
-                if (m_Text == value)
-                {
-                    return;
-                }
-                m_Text = value;
-                if (m_TextComponent != null)
-                {
-                    m_TextComponent.text = value;
-                }
-                m_OnValueChanged.Invoke(value);
-            }
-        }
 
         public TMP_Text textComponent
         {
@@ -66,25 +32,18 @@ namespace TMPro
             set
             {
                 m_TextComponent = value;
-                if (value != null)
-                {
-                    value.text = m_Text;
-                }
+                ShowText(text);
             }
         }
 
-        public OnChangeEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
+        internal override Graphic shownText => m_TextComponent;
 
-        public SubmitEvent onEndEdit
+        protected override void ShowText(string value)
         {
-            get { return m_OnEndEdit; }
-            set { m_OnEndEdit = value; }
+            if (m_TextComponent != null)
+            {
+                m_TextComponent.text = value;
+            }
         }
-
-        public bool isFocused => m_focused;
     }
 }

@@ -377,9 +377,10 @@ namespace UnityEngine.UI
         }
     }
 
-    /// <summary>A text field: setting text raises onValueChanged when it changes; the host's type command then
-    /// raises onEndEdit. It holds the keyboard focus only while the host types into it.</summary>
-    public class InputField : Selectable
+    /// <summary>What InputField and TMP_InputField share (not a Unity type): setting text raises onValueChanged when it
+    /// changes and shows it on the text component; the host's type command then raises onEndEdit. It holds the
+    /// keyboard focus only while the host types into it.</summary>
+    public abstract class InputFieldBase : Selectable
     {
         [Serializable]
         public class OnChangeEvent : UnityEvent<string>
@@ -392,7 +393,6 @@ namespace UnityEngine.UI
         }
 
         [SerializeField] private string m_Text = string.Empty;
-        [SerializeField] private Text m_TextComponent;
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
         [NonSerialized] internal bool m_focused;
@@ -408,26 +408,15 @@ namespace UnityEngine.UI
                     return;
                 }
                 m_Text = value;
-                if (m_TextComponent != null)
-                {
-                    m_TextComponent.text = value;
-                }
+                ShowText(value);
                 m_OnValueChanged.Invoke(value);
             }
         }
 
-        public Text textComponent
-        {
-            get { return m_TextComponent; }
-            set
-            {
-                m_TextComponent = value;
-                if (value != null)
-                {
-                    value.text = m_Text;
-                }
-            }
-        }
+        /// <summary>The component that shows the text (look prints the field, not it).</summary>
+        internal abstract Graphic shownText { get; }
+
+        protected abstract void ShowText(string value);
 
         public OnChangeEvent onValueChanged
         {
@@ -453,6 +442,31 @@ namespace UnityEngine.UI
 
         public void MoveTextEnd(bool shift)
         {
+        }
+    }
+
+    public class InputField : InputFieldBase
+    {
+        [SerializeField] private Text m_TextComponent;
+
+        public Text textComponent
+        {
+            get { return m_TextComponent; }
+            set
+            {
+                m_TextComponent = value;
+                ShowText(text);
+            }
+        }
+
+        internal override Graphic shownText => m_TextComponent;
+
+        protected override void ShowText(string value)
+        {
+            if (m_TextComponent != null)
+            {
+                m_TextComponent.text = value;
+            }
         }
     }
     #endregion
