@@ -5,8 +5,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules the jobs rest on: requirements in the data's words, command kinds, item counts, level
-/// commands, expressions, several levels at once, a blocked level, failing requirements.
+/// The rules the jobs rest on: requirements in the data's words and on entities, command kinds, the money
+/// multiplier, entity commands, item counts, level commands, expressions and Rand, several levels at once,
+/// a blocked level, failing requirements, a repeated id in the data, stacked impacts.
 /// </summary>
 [Collection("Game")]
 public class RuleTests
@@ -254,6 +255,167 @@ public class RuleTests
             Assert.True(requirement.Check());
 
             Assert.Equal(3f, Convert.ToSingle(((GameExpression)"item.no_such_item.count + 3").Value));
+        }
+    }
+
+    [Fact]
+    public void RandIsDrawnAnewOnEveryReadWithinItsBounds()
+    {
+        GameExpression dice = "Rand(1, 7)", below = "Rand(3)";
+        var drawn = new HashSet<int>();
+        for (int i = 0; i < 300; i++)
+        {
+            drawn.Add(Convert.ToInt32(dice.Value));
+            Assert.InRange(Convert.ToInt32(below.Value), 0, 2);
+        }
+        Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, drawn.OrderBy(d => d));
+    }
+
+    [Fact]
+    public void ARepeatedIdEditsTheLoadedEntityAndAStateLoadedLaterIsFound()
+    {
+        m_game.Settle();
+        using (PlayKit.Quiet())
+        {
+            Item phone = GameData.GetItem("item_phone");
+            GameExpression prices = "item.rules_later.sell_price + item.item_phone.sell_price";
+            Assert.Equal(100f, Convert.ToSingle(prices.Value));
+
+            LoadItems("<item id='item_phone'><states><state name='sell_price' value='150'/></states></item>"
+                + "<item id='rules_later'><states><state name='sell_price' value='7'/></states></item>");
+
+            Assert.Same(phone, GameData.GetItem("item_phone"));
+            Assert.Equal(150f, (float)phone.GetState("sell_price").Value);
+            Assert.Equal(3, phone.MaxLevel());
+            Assert.Equal(157f, Convert.ToSingle(prices.Value));
+            GameData.Items.Remove("rules_later");
+            LoadItems("<item id='item_phone'><states><state name='sell_price' value='100'/></states></item>");
+        }
+    }
+
+    private static void LoadItems(string items) =>
+        GameDataFileLoader.Init(new[] { new TextAsset(("<ItemsData>" + items + "</ItemsData>").Replace('\'', '"')) { name = "RuleTestItems" } });
+
+    [Fact]
+    public void EntityRequirementsFollowCountAndLevelAndNoJobFollowsTheJob()
+    {
+        m_game.Settle();
+        using (PlayKit.Quiet())
+        {
+            var canAdd = new ItemRequirement("item_apartment", "add");
+            var owned = new ItemRequirement("item_apartment", "exist");
+            var notOwned = new ItemRequirement("item_apartment", "unexist");
+            var belowTop = new ItemRequirement("item_phone", "not_maxlevel");
+            var removeTwo = new ItemRequirement("item_elixir_of_youth", "remove");
+            var noJob = new JobRequirement("job_courier", "no_job");
+            Assert.True(canAdd.Check() && notOwned.Check() && belowTop.Check() && noJob.Check());
+            Assert.False(owned.Check() || removeTwo.Check(2));
+
+            Player.Instance.AddItem("item_apartment");
+            Player.Instance.AddItem("item_elixir_of_youth");
+            Player.Instance.AddItem("item_elixir_of_youth");
+            Player.Instance.AddItem("item_phone");
+            GameData.GetItem("item_phone").Experience = 50f;
+            Player.Instance.AddJob("job_office");
+            Assert.False(canAdd.Check() || notOwned.Check() || belowTop.Check() || noJob.Check());
+            Assert.True(owned.Check() && removeTwo.Check(2));
+
+            Player.Instance.RemoveJob();
+            Assert.True(noJob.Check());
+        }
+    }
+
+    [Fact]
+    public void OnlyMoneyGainsAreMultipliedAndASpendNeedsTheMoneyFirst()
+    {
+        m_game.Settle();
+        using (PlayKit.Quiet())
+        {
+            PlayKit.Needs(50f);
+            Set("money", 100f);
+            float total = V("total_money");
+            PlayerCommand.MoneyMultiplier = 2f;
+            var spend = new PlayerCommand(PlayerCommandType.Change, "money", "-200");
+
+            new PlayerCommand(PlayerCommandType.Change, "money", "30").Execute();
+            new PlayerCommand(PlayerCommandType.Change, "money", "30", false).Execute();
+            new PlayerCommand(PlayerCommandType.Change, "mood", "10").Execute();
+            Assert.Equal(190f, V("money"));
+            Assert.Equal(60f, V("mood"));
+            Assert.False(spend.CheckRequirement());
+
+            Set("money", 250f);
+            Assert.True(spend.CheckRequirement());
+            spend.Execute();
+            Assert.Equal(50f, V("money"));
+            Assert.Equal(total + 90f, V("total_money"));
+            PlayKit.Needs(50f);
+        }
+    }
+
+    [Fact]
+    public void EntityCommandsScaleByCountUndoOnlyWhenAllowedSetALevelAndSellingTheLastResets()
+    {
+        m_game.Settle();
+        using (PlayKit.Quiet())
+        {
+            PlayKit.Needs(50f);
+            Player.Instance.AddItem("item_phone");
+            Item phone = GameData.GetItem("item_phone");
+            State price = phone.GetState("sell_price");
+            var change = new ItemCommand(EntityCommandType.Change, "item_phone", "sell_price", "5") { AllowUndo = true };
+            var percent = new ItemCommand(EntityCommandType.ChangePercent, "item_phone", "sell_price", "10");
+            var set = new ItemCommand(EntityCommandType.Set, "item_phone", "sell_price", "40") { AllowUndo = true };
+
+            change.Execute(3);
+            Assert.Equal(115f, (float)price.Value);
+            change.UnExecute(3);
+            Assert.Equal(100f, (float)price.Value);
+            percent.Execute(2);
+            percent.UnExecute(2);
+            Assert.Equal(120f, (float)price.Value);
+            set.Execute();
+            set.UnExecute();
+            Assert.Equal(40f, (float)price.Value);
+
+            var levelTwo = new ItemCommand(EntityCommandType.SetLevel, "item_phone", "", "2");
+            Assert.False(new ItemCommand(EntityCommandType.SetLevel, "item_phone", "", "4").CheckRequirement());
+            Assert.True(levelTwo.CheckRequirement());
+            levelTwo.Execute();
+            Assert.Equal(2, phone.Level());
+            Assert.Equal(20f, phone.Experience);
+
+            Player.Instance.RemoveItem("item_phone");
+            Assert.Equal(1, phone.Level());
+            Assert.Equal(0f, phone.Experience);
+            Assert.Equal(100f, (float)price.Value);
+        }
+    }
+
+    [Fact]
+    public void AnImpactStacksItsPeriodsAndARemovalTakesOnePeriodOff()
+    {
+        m_game.Settle();
+        using (PlayKit.Quiet())
+        {
+            Impact flu = GameData.GetImpact("impact_flu");
+            int ended = 0;
+            Impact.ImpactEvent end = i => ended++;
+            flu.OnImpactEnd += end;
+
+            flu.AddImpact();
+            flu.AddImpact();
+            Assert.Equal(10, flu.DurationLeft);
+            flu.OnDay();
+            flu.RemoveImpact();
+            Assert.Equal(4, flu.DurationLeft);
+            Assert.Equal(0, ended);
+            flu.RemoveImpact();
+            Assert.Equal(0, flu.DurationLeft);
+            Assert.Equal(1, ended);
+
+            flu.OnImpactEnd -= end;
+            PlayKit.Needs(50f);
         }
     }
 }
