@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using CodeStage.AntiCheat.ObscuredTypes;
 using LS3Client;
 using LS3ServerLib;
@@ -24,6 +26,7 @@ public class DailyBonusTests
     public void NextDayBonusContinuesTheStreak()
     {
         m_game.Settle();
+        GameFixture.SetValue("money", 0f); // $15,000 stays below an objective whose pop-up would pause the game
         AskServerTime(DateTime.Now.Date.AddDays(-1), 1);
         float money = GameFixture.Value("money");
         Assert.True(Shown(), "no daily bonus");
@@ -72,12 +75,15 @@ public class DailyBonusTests
         m_game.Settle();
     }
 
-    /// <summary>More than two days away restarts the streak at day 1, also in a game that gave a streak day before.</summary>
+    /// <summary>
+    /// Two days away still continues the streak; more than two restart it at day 1, also in a game that gave a
+    /// streak day before.
+    /// </summary>
     [Fact]
     public void LongerGapRestartsTheStreak()
     {
         m_game.Settle();
-        Claim(1, 2);
+        Claim(1, 2, 2);
         AskServerTime(DateTime.Now.Date.AddDays(-3), 2);
         float money = GameFixture.Value("money");
         Assert.True(Shown(), "no daily bonus");
@@ -87,10 +93,10 @@ public class DailyBonusTests
         m_game.Settle();
     }
 
-    /// <summary>Yesterday's bonus was day `streak`: today's must be day `expected`.</summary>
-    private void Claim(int streak, int expected)
+    /// <summary>The bonus `daysAgo` days ago was day `streak`: today's must be day `expected`.</summary>
+    private void Claim(int streak, int expected, int daysAgo = 1)
     {
-        AskServerTime(DateTime.Now.Date.AddDays(-1), streak);
+        AskServerTime(DateTime.Now.Date.AddDays(-daysAgo), streak);
         Assert.True(Shown(), "no daily bonus after day " + streak);
         Assert.Equal("DAY: " + expected, Text("DailyBonusDay"));
         m_game.Do("click DailyBonusClose");
@@ -162,6 +168,26 @@ public class DailyBonusTests
                 m_game.Settle();
             }
         }
+    }
+
+    /// <summary>A game of its own that holds a job but no time machine: its offline time pays nothing.</summary>
+    [Fact]
+    public void OfflineIncomeWithoutATimeMachinePaysNothing()
+    {
+        string dir = Online.NewDataDir();
+        File.WriteAllText(Path.Combine(dir, "savegame.json"), "{\"States\":{\"job.job_courier.count\":1,\"player.money\":200}}");
+        Online.EditPrefs(dir, prefs =>
+        {
+            prefs["Ints"]["offlineIncome_hasSevedTime"] = 1;
+            prefs["Strings"]["offlineIncome_savedTime"] = DateTime.Now.AddMinutes(-20000).ToBinary().ToString();
+        });
+        using var game = new GameProcess(dir, m_game.Server.Port, "offline-" + Online.NewId());
+        Assert.Contains("[NicknameLater]", Online.LookFresh(game, s => s.Contains("[NicknameLater]")));
+        game.Send("click NicknameLater");
+        Thread.Sleep(3000);
+        string screen = Online.LookFresh(game, s => s.Contains("[earn_some_money]"));
+        Assert.Contains("P O S T :   J U N I O R   C O U R I E R", screen);
+        Assert.DoesNotContain("[OfflineIncomeClose]", screen);
     }
 
     #endregion

@@ -116,10 +116,12 @@ public class EntityTests
             m_game.Tap("CategoryGeneral");
             Assert.Contains("[ask_for_promotion]\n", m_game.Look());
             float gold = V("gold"), money = V("money");
+            // The career objective pays its own reward (5 gold) on the first promotion only.
+            float career = (float)GameData.GetObjective("obj_career").GetState("achieved").Value == 1f ? 0f : 5f;
             m_game.Tap("ask_for_promotion");
 
             Assert.Equal(2, Player.Instance.CurrentJob.Level());
-            Assert.True(V("gold") >= gold + 2f);
+            Assert.Equal(gold + 2f + career, V("gold"));
             Assert.True(V("money") >= money + 300f);
             string screen = m_game.Look();
             Assert.Contains("P O S T :   S E N I O R   C O U R I E R", screen);

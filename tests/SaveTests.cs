@@ -128,12 +128,14 @@ public class SaveTests
             Assert.Equal(played, restored);
             Assert.InRange(restoredMoney, playedMoney - 2, playedMoney + 2);
 
-            Play(game, "play_games", "practice_guitar");
+            // The job held is restored too: quitting it takes it away.
+            Play(game, "play_games", "practice_guitar", "ScreenJobs", "Quit_job_courier", "ScreenMain");
             saved = Survey(game, "saved", 3.5f, out savedMoney);
             game.Send("pause");
             game.Quit();
         }
         Assert.Contains("DAY: 12", saved);
+        Assert.DoesNotContain("J U N I O R   C O U R I E R", saved);
 
         using (GameProcess game = Start())
         {
@@ -167,6 +169,10 @@ public class SaveTests
             string restarted = Survey(game, "restarted", 3f, out int restartedMoney);
             Assert.Equal(fresh, restarted);
             Assert.InRange(restartedMoney, freshMoney - 2, freshMoney + 2);
+            // The new game holds no job of the old one, so it can take one.
+            Play(game, "ScreenMain", "CategoryShop", "take_job_courier");
+            Assert.Contains("P O S T :   J U N I O R   C O U R I E R", Survey(game, "hired", 0.5f, out _, "ScreenMain"));
+            Play(game, "ScreenSettings", "Restart", "ConfirmYes");
             game.Quit();
         }
 

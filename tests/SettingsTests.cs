@@ -21,14 +21,15 @@ public class SettingsTests : CalmGameTest
         bool sound = SwitchSound.AllowSounds, locked = !Screen.autorotateToPortrait;
         m_game.Do("click SoundSwitch");
         Assert.Equal(!sound, SwitchSound.AllowSounds);
-        Assert.Equal(sound ? 0 : 1, PlayerPrefs.GetInt("sounds"));
+        Assert.Equal(sound ? 0 : 1, PlayerPrefs.GetInt("sounds", -1));
         Assert.Contains(sound ? "SOUNDS OFF" : "SOUNDS ON", m_game.Look());
         m_game.Do("click SoundSwitch");
         Assert.Equal(sound, SwitchSound.AllowSounds);
+        Assert.Equal(sound ? 1 : 0, PlayerPrefs.GetInt("sounds", -1));
 
         m_game.Do("click RotationLock");
         Assert.Equal(locked, Screen.autorotateToPortrait && Screen.autorotateToLandscapeLeft);
-        Assert.Equal(locked ? 0 : 1, PlayerPrefs.GetInt("lock_autorotation"));
+        Assert.Equal(locked ? 0 : 1, PlayerPrefs.GetInt("lock_autorotation", -1));
         Assert.Contains(locked ? "ROTATION LOCK: OFF" : "ROTATION LOCK: ON", m_game.Look());
         m_game.Do("click RotationLock");
         Assert.Equal(locked, !Screen.autorotateToPortrait);
@@ -70,7 +71,7 @@ public class SettingsTests : CalmGameTest
         m_game.Do("pause");
         Assert.True(GameController.Instance.IsPaused());
         Assert.Contains("[Unpause]", m_game.Look());
-        Assert.True(File.GetLastWriteTimeUtc(save) > saved);
+        Assert.True(File.Exists(save) && File.GetLastWriteTimeUtc(save) > saved);
         m_game.Do("click Unpause");
         Assert.False(GameController.Instance.IsPaused());
     }
@@ -89,7 +90,7 @@ public class SettingsTests : CalmGameTest
         while (!game.Output.Contains("Application quit") && clock.Elapsed.TotalSeconds < 15)
             Thread.Sleep(100);
         Assert.Contains("Application quit", game.Output);
-        Assert.True(File.GetLastWriteTimeUtc(save) > saved);
+        Assert.True(File.Exists(save) && File.GetLastWriteTimeUtc(save) > saved);
         int length = game.Output.Length;
         try
         {
