@@ -121,7 +121,9 @@ public class OnlineTests
             foreach (RawClient p in peers)
                 p.Update(new PlayerInfo { TotalScore = 4_000_000_000_000_000L });
             OpenTop();
-            Assert.True(m_game.WaitUntil(() => OwnRows().Any(r => Rank(r.Number) > 10)), "no own rank row");
+            // The list of the last opening stays until the new list comes, which may be after the own rank.
+            Assert.True(m_game.WaitUntil(() => OwnRows().Length == 1 && Rank(OwnRows()[0].Number) > 10), "no own rank row");
+            m_game.Wait(0.5f);
             Assert.Single(OwnRows());
             m_game.Do("click TopClose");
 
