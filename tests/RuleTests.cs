@@ -44,7 +44,7 @@ public class RuleTests
         m_game = game;
         if (s_actions == null)
         {
-            GameDataFileLoader.Init(new[] { new TextAsset(c_actions.Replace('\'', '"')) { name = "RuleTestActions" } });
+            Load(c_actions);
             s_actions = new Dictionary<string, GameAction>();
             foreach (string id in GameData.Actions.Keys.Where(id => id.StartsWith("rules_")).ToList())
             {
@@ -293,8 +293,11 @@ public class RuleTests
         }
     }
 
-    private static void LoadItems(string items) =>
-        GameDataFileLoader.Init(new[] { new TextAsset(("<ItemsData>" + items + "</ItemsData>").Replace('\'', '"')) { name = "RuleTestItems" } });
+    private static void LoadItems(string items) => Load("<ItemsData>" + items + "</ItemsData>");
+
+    /// <summary>Data in the data files' own form (with ' for "), read by the game's loader.</summary>
+    private static void Load(string data) =>
+        GameDataFileLoader.Init(new[] { new TextAsset(data.Replace('\'', '"')) { name = "RuleTestData" } });
 
     [Fact]
     public void EntityRequirementsFollowCountAndLevelAndNoJobFollowsTheJob()

@@ -101,6 +101,18 @@ public class SaveTests
         Thread.Sleep(500);
     }
 
+    /// <summary>A new start of the game in the same folder shows what was surveyed, with the money.</summary>
+    private void StartsAgainAs(string shown, int money)
+    {
+        using (GameProcess game = Start())
+        {
+            string again = Survey(game, "again", 0.5f, out int againMoney);
+            Assert.Equal(shown, again);
+            Assert.InRange(againMoney, money - 2, money + 2);
+            game.Quit();
+        }
+    }
+
     [Fact]
     public void QuitAndStartAgainRestoresTheGame()
     {
@@ -137,13 +149,7 @@ public class SaveTests
         Assert.Contains("DAY: 12", saved);
         Assert.DoesNotContain("J U N I O R   C O U R I E R", saved);
 
-        using (GameProcess game = Start())
-        {
-            string again = Survey(game, "again", 0.5f, out int againMoney);
-            Assert.Equal(saved, again);
-            Assert.InRange(againMoney, savedMoney - 2, savedMoney + 2);
-            game.Quit();
-        }
+        StartsAgainAs(saved, savedMoney);
     }
 
     [Fact]
@@ -176,13 +182,7 @@ public class SaveTests
             game.Quit();
         }
 
-        using (GameProcess game = Start())
-        {
-            string again = Survey(game, "again", 0.5f, out int againMoney);
-            Assert.Equal(fresh, again);
-            Assert.InRange(againMoney, freshMoney - 2, freshMoney + 2);
-            game.Quit();
-        }
+        StartsAgainAs(fresh, freshMoney);
     }
 
     [Fact]
