@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 [Collection("Game")]
@@ -119,11 +118,10 @@ public class EventImpactTests : CalmGameTest
         m_game.Do("click go_to_party");
         Assert.Equal(2, mood.DurationLeft); // the party's own day already counted
 
-        ImpactIcon icon = Icon("ImpactPositive(Clone)");
-        icon.OnPointerDown(new PointerEventData(null));
+        m_game.Do("hold ImpactPositive(Clone)");
         Assert.Contains("GOOD MOOD\nDAYS LEFT: 2\nMood +5 / Day\nEnergy +2 / Day", m_game.Look());
-        icon.OnPointerUp(new PointerEventData(null));
-        Assert.False(Impacts.Instance.ImpactInfo.gameObject.activeSelf);
+        m_game.Do("release");
+        Assert.DoesNotContain("DAYS LEFT", m_game.Look());
 
         float withImpact = MoodOfADay();
         MoodOfADay();
@@ -146,8 +144,7 @@ public class EventImpactTests : CalmGameTest
         Ready(("money", 1000));
         flu.AddImpact();
         m_game.Wait(0.1f);
-        ImpactIcon icon = Icon("ImpactNegative(Clone)");
-        icon.OnPointerDown(new PointerEventData(null));
+        m_game.Do("hold ImpactNegative(Clone)");
         Assert.Contains("FLU\nDAYS LEFT: 5", m_game.Look());
 
         Tap("see_doctor");

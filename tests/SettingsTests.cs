@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -111,8 +112,13 @@ public class SettingsTests : CalmGameTest
         Assert.Equal("items", GameScreens.Instance.CurrentScreen);
         Assert.DoesNotContain("[earn_some_money]", m_game.Look());
 
+        var warnings = new List<string>();
+        Application.LogCallback listen = (text, stack, type) => warnings.Add(text);
+        Application.logMessageReceived += listen;
         m_game.Do("click MenuOpen");
-        MenuController.Instance.Open("MenuBehaviour"); // the menu on top again: not stacked twice
+        Application.logMessageReceived -= listen;
+        Assert.Empty(warnings);
+        MenuController.Instance.Open("GameMenu"); // the menu on top again: not stacked twice
         string menu = m_game.Look();
         Assert.Contains("[MenuClose]", menu);
         Assert.DoesNotContain("[ScreenMain]", menu);

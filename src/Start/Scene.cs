@@ -10,6 +10,9 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>The one menu MenuController stacks: shortcuts to the screens the footer ends with, and restoring purchases.</summary>
+internal class GameMenu : MenuBehaviour { }
+
 internal static partial class Scene
 {
     static partial void BuildBank(Transform bankScreen);
@@ -107,7 +110,7 @@ internal static partial class Scene
             MultiImageButton button = TrButton<MultiImageButton>("Screen" + Cap(name), footer, name, () => screens.SetScreen(name));
             button.m_graphics = button.GetComponentsInChildren<Graphic>(true);
         }
-        TrButton("MenuOpen", footer, "menu", () => menus.Open("MenuBehaviour"));
+        TrButton("MenuOpen", footer, "menu", () => menus.Open("GameMenu"));
         #endregion
 
         #region Main screen
@@ -159,8 +162,7 @@ internal static partial class Scene
 
         #region Menus and pop-ups
         Transform menusParent = Make("Menus", canvas).transform;
-        // The one menu MenuController stacks: shortcuts to the screens the footer ends with, and restoring purchases.
-        MenuBehaviour gameMenu = Make<MenuBehaviour>("GameMenu", menusParent);
+        GameMenu gameMenu = Make<GameMenu>("GameMenu", menusParent);
         Label("Title", gameMenu.transform, "menu");
         foreach (string name in new[] { "objectives", "events", "online", "settings" })
             TrButton("Menu" + Cap(name), gameMenu.transform, name, () => { MenuController.CloseAll(); screens.SetScreen(name); });

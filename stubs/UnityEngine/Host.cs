@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: the Host (not a Unity type) that runs the frames on its own clock, applies the
-// typed input (click, type, key, wait, look, pause, resume, quit) and prints the text screen.
+// typed input (click, hold, release, type, key, wait, look, pause, resume, quit) and prints the text screen.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -18,7 +18,7 @@ namespace UnityEngine
     public static class Host
     {
         private const string c_help =
-            "commands: click NAME | type NAME TEXT | key KEY | wait SECONDS | look | pause | resume | quit";
+            "commands: click NAME | hold NAME | release | type NAME TEXT | key KEY | wait SECONDS | look | pause | resume | quit";
 
         private static readonly Regex s_richText =
             new Regex("</?(b|i|u|s|color|size|sup|sub|mark|alpha)(=[^>]*)?>", RegexOptions.IgnoreCase);
@@ -28,6 +28,7 @@ namespace UnityEngine
         private static string[] s_lastLabels = new string[0];
         private static bool s_quitPending;
         private static bool s_quitDone;
+        private static GameObject s_held;
 
         #region Settings
         public static string PersistentDataPath;
@@ -192,6 +193,7 @@ namespace UnityEngine
             Resources.s_assets.Clear();
             Time.Reset();
             Input.Reset();
+            s_held = null;
             Screen.Reset();
             s_pendingKeys.Clear();
             GUI.s_labels.Clear();
@@ -234,6 +236,16 @@ namespace UnityEngine
             {
                 case "click":
                     Click(rest);
+                    break;
+                case "hold":
+                    Hold(rest);
+                    break;
+                case "release":
+                    if (s_held == null)
+                    {
+                        Output.WriteLine("release: nothing is held");
+                    }
+                    Release();
                     break;
                 case "type":
                     string[] nameText = rest.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
@@ -303,6 +315,49 @@ namespace UnityEngine
         /// click (a Button's onClick, a Toggle's switch).</summary>
         private static void Click(string name)
         {
+            GameObject target = Press("click", name);
+            if (target == null)
+            {
+                return;
+            }
+            try
+            {
+                Step(1f / 60f);
+            }
+            finally
+            {
+                Input.s_mouseHeld = false;
+            }
+            if (target.activeInHierarchy)
+            {
+                Raise<IPointerUpHandler>(target, h => h.OnPointerUp(new PointerEventData(null)));
+                Raise<IPointerClickHandler>(target, h => h.OnPointerClick(new PointerEventData(null)));
+            }
+        }
+
+        /// <summary>Pointer down on the object, kept held while the next lines run, until release.</summary>
+        private static void Hold(string name)
+        {
+            Release();
+            s_held = Press("hold", name);
+        }
+
+        /// <summary>Pointer up on the held object, with no click.</summary>
+        private static void Release()
+        {
+            GameObject target = s_held;
+            s_held = null;
+            Input.s_mouseHeld = false;
+            if (target != null && target.activeInHierarchy)
+            {
+                Raise<IPointerUpHandler>(target, h => h.OnPointerUp(new PointerEventData(null)));
+            }
+        }
+
+        /// <summary>Finds the active object of that name that takes clicks and presses the left button on it;
+        /// null (with the reason printed) when none can be pressed.</summary>
+        private static GameObject Press(string command, string name)
+        {
             GameObject target = null;
             foreach (GameObject go in Engine.Hierarchy(true))
             {
@@ -314,22 +369,22 @@ namespace UnityEngine
             }
             if (target == null)
             {
-                Output.WriteLine("click: nothing active named '" + name + "' takes clicks");
-                return;
+                Output.WriteLine(command + ": nothing active named '" + name + "' takes clicks");
+                return null;
             }
             Selectable selectable = target.GetComponent<Selectable>();
             if (selectable != null && !selectable.IsInteractable())
             {
-                Output.WriteLine("click: '" + name + "' is not interactable");
-                return;
+                Output.WriteLine(command + ": '" + name + "' is not interactable");
+                return null;
             }
             for (Transform t = target.transform; t != null; t = t.parent)
             {
                 CanvasGroup g = t.GetComponent<CanvasGroup>();
                 if (g != null && g.enabled && !g.blocksRaycasts)
                 {
-                    Output.WriteLine("click: '" + name + "' is under '" + t.name + "', which takes no clicks now");
-                    return;
+                    Output.WriteLine(command + ": '" + name + "' is under '" + t.name + "', which takes no clicks now");
+                    return null;
                 }
             }
 
@@ -337,22 +392,9 @@ namespace UnityEngine
             Input.mousePosition = cam != null ? cam.WorldToScreenPoint(target.transform.position)
                 : new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
             Input.s_pointerTarget = target;
-            var data = new PointerEventData(null);
             Input.s_mouseHeld = true;
-            try
-            {
-                Raise<IPointerDownHandler>(target, h => h.OnPointerDown(data));
-                Step(1f / 60f);
-            }
-            finally
-            {
-                Input.s_mouseHeld = false;
-            }
-            if (target.activeInHierarchy)
-            {
-                Raise<IPointerUpHandler>(target, h => h.OnPointerUp(data));
-                Raise<IPointerClickHandler>(target, h => h.OnPointerClick(data));
-            }
+            Raise<IPointerDownHandler>(target, h => h.OnPointerDown(new PointerEventData(null)));
+            return target;
         }
 
         private static void Raise<T>(GameObject target, Action<T> call) where T : class
