@@ -88,6 +88,23 @@ public sealed class GameFixture : IDisposable
 
     public string Look() => Host.Look();
 
+    /// <summary>Runs the action and returns what it logged, each message with its type.</summary>
+    public static List<(string, LogType)> Logged(Action action)
+    {
+        var messages = new List<(string, LogType)>();
+        Application.LogCallback listen = (text, stack, type) => messages.Add((text, type));
+        Application.logMessageReceived += listen;
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Application.logMessageReceived -= listen;
+        }
+        return messages;
+    }
+
     public static float Value(string playerState) => (float)Player.Instance.GetPlayerState(playerState).Value;
 
     public static void SetValue(string playerState, float value) => Player.Instance.GetPlayerState(playerState).Value = value;

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -23,20 +22,16 @@ public class PurchaseTests
     public void UnpaidPurchaseIsReportedAndGrantsNothing()
     {
         m_game.Settle();
-        var warnings = new List<string>();
-        Application.LogCallback listen = (text, stack, type) => { if (type == LogType.Warning) warnings.Add(text); };
-        Application.logMessageReceived += listen;
         try
         {
             float gold = GameFixture.Value("gold");
             m_game.Do("click ScreenBank");
-            m_game.Do("click BuyGold100");
-            Assert.Contains(PurchaseFailureReason.PaymentDeclined.ToString(), warnings);
+            var logged = GameFixture.Logged(() => m_game.Do("click BuyGold100"));
+            Assert.Contains((PurchaseFailureReason.PaymentDeclined.ToString(), LogType.Warning), logged);
             Assert.Equal(gold, GameFixture.Value("gold"));
         }
         finally
         {
-            Application.logMessageReceived -= listen;
             m_game.Settle();
         }
     }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -112,12 +111,7 @@ public class SettingsTests : CalmGameTest
         Assert.Equal("items", GameScreens.Instance.CurrentScreen);
         Assert.DoesNotContain("[earn_some_money]", m_game.Look());
 
-        var warnings = new List<string>();
-        Application.LogCallback listen = (text, stack, type) => warnings.Add(text);
-        Application.logMessageReceived += listen;
-        m_game.Do("click MenuOpen");
-        Application.logMessageReceived -= listen;
-        Assert.Empty(warnings);
+        Assert.Empty(GameFixture.Logged(() => m_game.Do("click MenuOpen")));
         MenuController.Instance.Open("GameMenu"); // the menu on top again: not stacked twice
         string menu = m_game.Look();
         Assert.Contains("[MenuClose]", menu);
