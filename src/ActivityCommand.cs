@@ -129,9 +129,7 @@ public class ActivityCommand : EntityCommand
                 }
                 break;
             default:
-                // This lookup throws if the activity was removed, since undo does not check
-                // ContainsKey first.
-                Activity a = Player.Instance.Activities[ID];
+                Activity a = Player.Instance.GetActivity(ID);
                 if (a == null)
                 {
                     Debug.LogError(string.Format("Player doesn't have acitivity: {0}", ID));

@@ -212,9 +212,8 @@ public class Entity
                     if (state > (float)GetState("max_level").Value)
                         key.Value.Value = GetState("max_level").Value;
                     // Receive commands are not rerun on load because their effects are already in
-                    // the saved states. Only the command lists are rebuilt. This passes the
-                    // unclamped saved level, so SetLevel ignores it if it is above max_level.
-                    SetLevel((int)state, false);
+                    // the saved states. Only the command lists are rebuilt, for the clamped level.
+                    SetLevel(Convert.ToInt32(key.Value.Value), false);
                 }
             }
         }

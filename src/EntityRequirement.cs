@@ -52,20 +52,20 @@ public abstract class EntityRequirement : Requirement
                 CachedResult = m_entity == null || m_entity.Count() == 0;
 
             // This runs after the "add" and "unexist" checks, so a null entity ends up false even
-            // for those.
+            // for those, and the checks below that read the entity are skipped.
             if (m_entity == null)
                 CachedResult = false;
 
-            if (Operation == "exist")
+            else if (Operation == "exist")
                 CachedResult = m_entity.Count() > 0;
 
-            if (Operation == "levelup" || Operation == "can_update")
+            else if (Operation == "levelup" || Operation == "can_update")
                 CachedResult = m_entity.Level() < m_entity.MaxLevel() && m_entity.CheckLevelUpRequirement();
 
-            if (Operation == "not_maxlevel")
+            else if (Operation == "not_maxlevel")
                 CachedResult = m_entity.Level() < m_entity.MaxLevel();
 
-            if (Operation == "remove")
+            else if (Operation == "remove")
                 CachedResult = m_entity.Count() >= count;
 
             ResultChanged = false;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -120,9 +121,7 @@ public class GameDataFileLoader: MonoBehaviour
                 continue;
             }
             string category = n.Attributes["category"] != null ? n.Attributes["category"].Value : string.Empty;
-            // float.Parse uses the current culture, so a decimal such as "0.5" can fail or misread
-            // on a comma-decimal locale.
-            float delay = n.Attributes["delay"] != null ? float.Parse(n.Attributes["delay"].Value) : 0;
+            float delay = n.Attributes["delay"] != null ? float.Parse(n.Attributes["delay"].Value, CultureInfo.InvariantCulture) : 0;
             
             GameAction actionNode = new GameAction(ActionID, category, delay);
             foreach (Command com in ParseCommands(n["commands"]))
@@ -350,6 +349,10 @@ public class GameDataFileLoader: MonoBehaviour
             if (GameData.Events.ContainsKey(id))
             {
                 GameData.Events[id].InitBasicStates();
+                foreach (State s in ParseStates(n["states"]))
+                {
+                    GameData.Events[id].AddState(s, true);
+                }
                 continue;
             }
             //Create gameevent
@@ -359,7 +362,7 @@ public class GameDataFileLoader: MonoBehaviour
             int maxCount = n.Attributes["max_count"] != null ? int.Parse(n.Attributes["max_count"].Value) : -1;
             // Chance defaults to 1, so an event without the attribute passes the random roll every
             // time.
-            float chance = n.Attributes["chance"] != null ? float.Parse(n.Attributes["chance"].Value) : 1;
+            float chance = n.Attributes["chance"] != null ? float.Parse(n.Attributes["chance"].Value, CultureInfo.InvariantCulture) : 1;
             GameEvent @event = new GameEvent(id, chance, maxCount, visible, isGreat, isRandom);
 
             //Parse commands
@@ -428,7 +431,7 @@ public class GameDataFileLoader: MonoBehaviour
         foreach (XmlNode child in node.ChildNodes)
         {
             attrs = child.Attributes;
-            State state = new State(attrs["name"].Value, float.Parse(attrs["value"].Value), true, float.Parse(attrs["value"].Value));
+            State state = new State(attrs["name"].Value, float.Parse(attrs["value"].Value, CultureInfo.InvariantCulture), true, float.Parse(attrs["value"].Value, CultureInfo.InvariantCulture));
             if (callback != null)
             {
                 bool isVisible = attrs["visible"] != null && Convert.ToBoolean(attrs["visible"].Value);
@@ -614,7 +617,7 @@ public class GameDataFileLoader: MonoBehaviour
 
                 string name = lvlNode.Attributes["name"] != null ? lvlNode.Attributes["name"].Value : string.Empty;
                 // Experience defaults to -1 when the attribute is absent.
-                float exp = lvlNode.Attributes["experience"] != null ? float.Parse(lvlNode.Attributes["experience"].Value) : -1;
+                float exp = lvlNode.Attributes["experience"] != null ? float.Parse(lvlNode.Attributes["experience"].Value, CultureInfo.InvariantCulture) : -1;
                 data.name = name;
                 data.requireExperience = exp;
                

@@ -12,6 +12,10 @@ public class GameExpression
     /// share one instance.
     /// </summary>
     private static readonly List<GameExpression> m_cachedExpressions = new List<GameExpression>();
+    /// <summary>
+    /// One generator for every Rand call, so draws in quick succession differ.
+    /// </summary>
+    private static readonly System.Random m_random = new System.Random();
 	/// <summary>
 	/// Matches "type.id.state" or "type.state". For "item.sword.price" the groups are item, sword,
 	/// price. For "player.money" the middle group is empty.
@@ -101,7 +105,7 @@ public class GameExpression
     {
         // A constant expression gets no parameter or function handlers, so it subscribes to no
         // states.
-        m_expression = new Expression(val.ToString());
+        m_expression = new Expression(val.ToString(System.Globalization.CultureInfo.InvariantCulture));
         m_expression.Evaluate();
 		Changed = true;
     }
@@ -136,8 +140,9 @@ public class GameExpression
 
         m_expression.EvaluateFunction += NCalcFunctionExtension;
         // Evaluating once at once resolves every parameter, which subscribes to the states now
-        // rather than on first read.
-        m_expression.Evaluate();
+        // rather than on first read. A malformed expression is left to Value, which logs it.
+        if (!m_expression.HasErrors())
+            m_expression.Evaluate();
 
         Changed = true;
     }
@@ -153,12 +158,12 @@ public class GameExpression
 
             if (args.Parameters.Length == 0)
             {
-                args.Result = new System.Random().Next();
+                args.Result = m_random.Next();
             }
             else if (args.Parameters.Length == 1)
             {
                 // The upper bound is exclusive. Rand(6) yields 0 to 5.
-                args.Result = new System.Random().Next(Convert.ToInt32(args.Parameters[0].Evaluate()));
+                args.Result = m_random.Next(Convert.ToInt32(args.Parameters[0].Evaluate()));
             }
             else
             {
@@ -166,7 +171,7 @@ public class GameExpression
                 var arg2 = args.Parameters[1].Evaluate();
                 // Returns a value from arg1 up to, but not including, arg2. Any parameters past
                 // the second are ignored.
-                args.Result = new System.Random().Next(Convert.ToInt32(arg1), Convert.ToInt32(arg2));
+                args.Result = m_random.Next(Convert.ToInt32(arg1), Convert.ToInt32(arg2));
             }
         }
     }
@@ -299,7 +304,7 @@ public class GameExpression
 
     public static explicit operator GameExpression(float s)
     {
-        return CreateExpression(s.ToString());
+        return CreateExpression(s.ToString(System.Globalization.CultureInfo.InvariantCulture));
     }
 
 }

@@ -390,7 +390,7 @@ public class Player
 
     public void RemoveJob(string jobID)
     {
-        if (CurrentJob.ID == jobID)
+        if (CurrentJob != null && CurrentJob.ID == jobID)
         {
             RemoveJob();
         }
@@ -514,8 +514,8 @@ public class PlayerCommand : Command
             return;
         }
 
-        // Undo applies Change or ChangePercent with the sign flipped and skips DoCommand's money
-        // and cap rules. For ChangePercent, +10% takes 100 to 110, and undoing it takes 110 to 99.
+        // Undo applies Change or ChangePercent inverted and skips DoCommand's money and cap rules.
+        // For ChangePercent, +10% takes 100 to 110, and undoing it takes 110 back to 100.
         var result = Calc((float)s.Value, count, true);
         s.Value = result;
     }
@@ -538,7 +538,7 @@ public class PlayerCommand : Command
                 inputValue = inputValue + Value * mul * (invert ? -1 : 1);
                 break;
             case PlayerCommandType.ChangePercent:
-                inputValue = inputValue + inputValue / 100f * Value * mul * (invert ? -1 : 1);
+                inputValue = invert ? inputValue / (1 + Value * mul / 100f) : inputValue + inputValue / 100f * Value * mul;
                 break;
             case PlayerCommandType.Set:
                 inputValue = Value * mul;

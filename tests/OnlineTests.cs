@@ -295,6 +295,7 @@ public class OnlineTests
         int me = LoginController.GetPlayerInfo().ID;
         Assert.True(m_game.WaitUntil(() => other.Profile(me).Day == day, 5f), "the day did not reach the server");
         Assert.Equal(money, other.Profile(me).Money);
+        Assert.InRange(other.Profile(me).PlayedTime, 1, (int)Time.realtimeSinceStartup);
         m_game.Settle();
     }
 

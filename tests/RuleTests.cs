@@ -255,6 +255,7 @@ public class RuleTests
             Assert.True(requirement.Check());
 
             Assert.Equal(3f, Convert.ToSingle(((GameExpression)"item.no_such_item.count + 3").Value));
+            Assert.Equal(0, Convert.ToInt32(((GameExpression)"2 +").Value));
         }
     }
 
@@ -281,15 +282,27 @@ public class RuleTests
             GameExpression prices = "item.rules_later.sell_price + item.item_phone.sell_price";
             Assert.Equal(100f, Convert.ToSingle(prices.Value));
 
-            LoadItems("<item id='item_phone'><states><state name='sell_price' value='150'/></states></item>"
-                + "<item id='rules_later'><states><state name='sell_price' value='7'/></states></item>");
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                LoadItems("<item id='item_phone'><states><state name='sell_price' value='150.5'/></states></item>"
+                    + "<item id='rules_later'><states><state name='sell_price' value='7'/></states></item>");
+                Load("<EventsData><event id='event_new_friend'><states><state name='chance' value='0.5'/></states></event></EventsData>");
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
 
             Assert.Same(phone, GameData.GetItem("item_phone"));
-            Assert.Equal(150f, (float)phone.GetState("sell_price").Value);
+            Assert.Equal(150.5f, (float)phone.GetState("sell_price").Value);
             Assert.Equal(3, phone.MaxLevel());
-            Assert.Equal(157f, Convert.ToSingle(prices.Value));
+            Assert.Equal(157.5f, Convert.ToSingle(prices.Value));
+            Assert.Equal(0.5f, (float)GameData.GetEvent("event_new_friend").GetState("chance").Value);
             GameData.Items.Remove("rules_later");
             LoadItems("<item id='item_phone'><states><state name='sell_price' value='100'/></states></item>");
+            Load("<EventsData><event id='event_new_friend'><states><state name='chance' value='1'/></states></event></EventsData>");
         }
     }
 
@@ -313,6 +326,7 @@ public class RuleTests
             var noJob = new JobRequirement("job_courier", "no_job");
             Assert.True(canAdd.Check() && notOwned.Check() && belowTop.Check() && noJob.Check());
             Assert.False(owned.Check() || removeTwo.Check(2));
+            Assert.False(new ItemRequirement("no_such_item", "exist").Check());
 
             Player.Instance.AddItem("item_apartment");
             Player.Instance.AddItem("item_elixir_of_youth");
@@ -325,6 +339,7 @@ public class RuleTests
 
             Player.Instance.RemoveJob();
             Assert.True(noJob.Check());
+            Player.Instance.RemoveJob("job_office");
         }
     }
 
@@ -377,6 +392,7 @@ public class RuleTests
             percent.Execute(2);
             percent.UnExecute(2);
             Assert.Equal(120f, (float)price.Value);
+            new ActivityCommand(EntityCommandType.Change, "activity_gym", "experience", "5") { AllowUndo = true }.UnExecute();
             set.Execute();
             set.UnExecute();
             Assert.Equal(40f, (float)price.Value);
