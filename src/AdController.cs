@@ -15,6 +15,7 @@ public class AdController : MonoBehaviourSingleton<AdController>
     #region RewardVideo
     public RewardBasedVideoAd RewardVideo;
     private AdRequest m_rewardVideoAdRequest;
+    private Coroutine m_showRewardedVideoCoroutine;
     #endregion
 
     //if allow ad
@@ -54,8 +55,7 @@ public class AdController : MonoBehaviourSingleton<AdController>
     #region Interstitial
     void CreateInterstitial()
     {
-        // The Android unit ID is used on every platform; the iOS fields are not read.
-        string adMobUnitId = this.interstitialAndroid;
+        string adMobUnitId = Application.platform == RuntimePlatform.IPhonePlayer ? this.interstitialIOS : this.interstitialAndroid;
         m_interstitial = new InterstitialAd(adMobUnitId);
         m_interstitialAdRequest = new AdRequest.Builder().Build();
         m_interstitial.OnAdClosed += OnInterstitialClosed;
@@ -110,13 +110,17 @@ public class AdController : MonoBehaviourSingleton<AdController>
         {
             return;
         }
+        // An ad not loaded, as after a failed load, is asked for again, so the show below does not
+        // wait forever.
+        if (!m_interstitial.IsLoaded())
+            RequestInterstitial();
         m_showInterstitialCoroutine = StartCoroutine(ShowInterstitialCoroutine());
     }
 
     IEnumerator ShowInterstitialCoroutine()
     {
         // Polls once a second in real time, so it keeps waiting while the game is paused or
-        // timescale is zero, and never ends if loading never succeeds.
+        // timescale is zero, until the load asked for succeeds or a new show replaces it.
         while (!m_interstitial.IsLoaded())
         {
             yield return new WaitForSecondsRealtime(1);
@@ -135,7 +139,7 @@ public class AdController : MonoBehaviourSingleton<AdController>
 
     void RequestRewardVideoAD()
     {
-        string adUnitId = this.rewardVideoAndroid;
+        string adUnitId = Application.platform == RuntimePlatform.IPhonePlayer ? this.rewardVideoIOS : this.rewardVideoAndroid;
         RewardVideo.LoadAd(this.m_rewardVideoAdRequest, adUnitId);
     }
 
@@ -146,7 +150,10 @@ public class AdController : MonoBehaviourSingleton<AdController>
 
     public void ShowRewardedVideo()
     {
-        StartCoroutine(ShowRewardedVideoCoroutine());
+        // Only one show loop runs at a time, as for the interstitial.
+        if (m_showRewardedVideoCoroutine != null)
+            StopCoroutine(m_showRewardedVideoCoroutine);
+        m_showRewardedVideoCoroutine = StartCoroutine(ShowRewardedVideoCoroutine());
     }
     IEnumerator ShowRewardedVideoCoroutine()
     {

@@ -197,9 +197,9 @@ public class Chat : MonoBehaviourSingleton<Chat>
         int result;
         using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
         {
-            AndroidJavaObject @static = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
-            AndroidJavaObject androidJavaObject = @static.Get<AndroidJavaObject>("mUnityPlayer");
-            AndroidJavaObject androidJavaObject2 = androidJavaObject.Call<AndroidJavaObject>("getView", new object[0]);
+            using AndroidJavaObject @static = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
+            using AndroidJavaObject androidJavaObject = @static.Get<AndroidJavaObject>("mUnityPlayer");
+            using AndroidJavaObject androidJavaObject2 = androidJavaObject.Call<AndroidJavaObject>("getView", new object[0]);
             using (AndroidJavaObject androidJavaObject3 = new AndroidJavaObject("android.graphics.Rect", new object[0]))
             {
                 androidJavaObject2.Call("getWindowVisibleDisplayFrame", new object[]

@@ -36,6 +36,7 @@ public class LoginInput : MonoBehaviour
     {
         if (isEnabled) {
             // The fader is only faded out if this panel faded it in.
+            isEnabled = false;
             MonoBehaviourSingleton<ScreenFader>.Instance.FadeOut ();
         }
         foreach (Transform child in transform) {

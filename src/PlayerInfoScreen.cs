@@ -45,8 +45,9 @@ public class PlayerInfoScreen : MonoBehaviourSingleton<PlayerInfoScreen>
 
     public void Show(int ID)
     {
-        // Subscribes on every Show without removing an earlier subscription, so showing twice
-        // without Close delivers each reply to OnMessage twice.
+        // An earlier subscription is removed first, so showing twice without Close delivers each
+        // reply once.
+        Client.OnServerMessage -= OnMessage;
         Client.OnServerMessage += OnMessage;
         m_container.SetActive(true);
         // Clears the fields to "-" so the previous player's data is not shown while the request is
@@ -161,6 +162,9 @@ public class PlayerInfoScreen : MonoBehaviourSingleton<PlayerInfoScreen>
             m_jobName.text = "-";
             m_country.text = "-";
             m_lastLogin.text = "-";
+            m_gold.text = "-";
+            m_playedTime.text = "-";
+            m_cheater.gameObject.SetActive(false);
         }
     }
 

@@ -99,6 +99,7 @@ public class TopPlayers : MonoBehaviour {
             }
             SetRowData(m_playerRank, rank, p);
         } else {
+            m_rows.Remove(m_playerRank);
             GameObject.Destroy(m_playerRank?.gameObject);
             m_playerRank = null;
         }

@@ -40,8 +40,8 @@ public class WaitServerMessage : System.IDisposable
 
     public void OnMessage (Message msg)
     {
-        // A later message of the same type overwrites the stored one while IsDone stays true.
-        if (msg.Type == m_type) {
+        // A later message of the same type leaves the first one stored.
+        if (msg.Type == m_type && !m_isDone) {
             m_isDone = true;
             m_message = msg;
         }

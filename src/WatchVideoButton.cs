@@ -33,6 +33,10 @@ public class WatchVideoButton : MonoBehaviour
         MonoBehaviourSingleton<AdController>.Instance.RewardVideo.OnAdRewarded += HandleRewardBasedVideoRewarded;
         UpdateInteractibleColor();
     }
+    private void OnDestroy()
+    {
+        RewardBasedVideoAd.Instance.OnAdRewarded -= HandleRewardBasedVideoRewarded;
+    }
     private void OnEnable()
     {
         StartCoroutine(CheckIsRewardVideoLoaded());

@@ -176,7 +176,7 @@ public class ChatTests
         }
     }
 
-    /// <summary>Messages that arrive together (one read of the client's queue) all show.</summary>
+    /// <summary>Messages that arrive together (one read of the client's queue) all show, in order of arrival.</summary>
     [Fact]
     public void MessagesArrivingTogetherAllShow()
     {
@@ -189,7 +189,10 @@ public class ChatTests
             string id = Online.NewId();
             for (int i = 0; i < 3; i++)
                 peer.Send(MessageType.SendMessageInChat, "{\"text\":\"burst " + i + " " + id + "\",\"channel\":1}");
+            System.Threading.Thread.Sleep(1000);
             Assert.True(m_game.WaitUntil(() => Enumerable.Range(0, 3).All(i => Online.Bubble(m => m.Text == "burst " + i + " " + id) != null)), "a message is missing");
+            var places = Enumerable.Range(0, 3).Select(i => Online.Bubble(m => m.Text == "burst " + i + " " + id).transform.GetSiblingIndex()).ToList();
+            Assert.Equal(places.OrderBy(p => p), places);
         }
         finally
         {

@@ -114,7 +114,16 @@ public class IncomeBonusTests : CalmGameTest
         m_game.Do("click ScreenBank");
         m_game.Wait(2.5f);
         Assert.True(Interactable("WatchVideo"));
-        m_game.Do("click WatchVideo");
+        GameObject button = GameObject.Find("WatchVideo");
+        GameObject gone = UnityEngine.Object.Instantiate(button, button.transform.parent);
+        m_game.Wait(0.1f);
+        UnityEngine.Object.Destroy(gone); // a destroyed button no longer takes the reward
+        m_game.Wait(0.1f);
+        AdController.Instance.rewardVideoIOS = "ios-video";
+        Host.Platform = RuntimePlatform.IPhonePlayer;
+        var logged = GameFixture.Logged(() => m_game.Do("click WatchVideo"));
+        Host.Platform = RuntimePlatform.LinuxPlayer;
+        Assert.Contains(("Ads: reward video ios-video loaded", LogType.Log), logged);
         Assert.Equal("05:00", Text("WatchVideoTimer"));
         float money = Value("money");
         earn.Do();

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using GameServerStandIn;
+using CodeStage.AntiCheat.ObscuredTypes;
 using LS3Client;
 using LS3Server;
 using LS3ServerLib;
@@ -302,6 +303,25 @@ public class OnlineTests
     #endregion
 
     #region Client reconnect
+
+    /// <summary>The client counts failed attempts in a row, not connects: a link that drops again and again is made anew.</summary>
+    [Fact]
+    public void ClientReconnectsAfterEveryDrop()
+    {
+        m_game.Settle();
+        Client client = Client.Instance;
+        client.m_conntectionAttempts = client.m_maxConnectionAttempts - 1;
+        for (int drop = 0; drop < 2; drop++)
+        {
+            // The new login's server time then finds no saved time, so the offline income stays for its own test.
+            ObscuredPrefs.SetBool("offlineIncome_hasSevedTime", false);
+            var link = client.TcpClient;
+            link.Client.Shutdown(System.Net.Sockets.SocketShutdown.Both);
+            Assert.True(m_game.WaitUntil(() => client.TcpClient != link && client.Connected && ObscuredPrefs.GetBool("offlineIncome_hasSevedTime", false)), "no new login after drop " + drop);
+        }
+        m_game.Wait(1f);
+        m_game.Settle();
+    }
 
     [Fact]
     public void ClientLogsInAgainWhenTheServerComesBack()

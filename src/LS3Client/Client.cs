@@ -49,9 +49,8 @@ namespace LS3Client
             try {
                 while (m_running) {
                     if (TcpClient == null || !TcpClient.IsConnected ()) {
-                        // The counter is never reset after a successful connect, so at most
-                        // m_maxConnectionAttempts connects are made over the client's whole life,
-                        // reconnects included.
+                        // The counter is reset by a successful connect, so it counts the failed
+                        // attempts in a row.
                         m_conntectionAttempts++;
                         if (m_conntectionAttempts > m_maxConnectionAttempts) {
                             Debug.LogWarning ("Too much connection attempts!");
@@ -126,6 +125,7 @@ namespace LS3Client
                 Debug.Log ("Connected to server");
                 NetworkStream = TcpClient.GetStream ();
                 Connected = true;
+                m_conntectionAttempts = 0;
                 // Resetting the previous state makes the next Update raise OnConnectedEvent even
                 // when the old link was only just lost.
                 m_prevConnectedState = false;
@@ -142,13 +142,12 @@ namespace LS3Client
         void Update ()
         {
             lock (m_messagesQueue) {
-                // The queue is drained back to front, so messages received in one batch reach
-                // listeners in reverse order of arrival.
-                for (int i = m_messagesQueue.Count - 1; i >= 0; --i) {
+                // The queue is drained front to back, so listeners get messages in order of arrival.
+                while (m_messagesQueue.Count > 0) {
                     if (OnServerMessage != null) {
-                        OnServerMessage (m_messagesQueue [i]);
+                        OnServerMessage (m_messagesQueue [0]);
                     }
-                    m_messagesQueue.RemoveAt (i);
+                    m_messagesQueue.RemoveAt (0);
                 }
             }
 
