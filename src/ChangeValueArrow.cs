@@ -2,6 +2,7 @@ using UnityEngine;
 
 public class ChangeValueArrow : MonoBehaviour {
     private Animator m_animator;
+    private bool m_played;
 
     public ArrowType Type;
 
@@ -18,13 +19,16 @@ public class ChangeValueArrow : MonoBehaviour {
     }
 
     /// <summary>
-    /// The arrow begins hidden; Play shows it and starts its animation.
+    /// The arrow begins hidden unless Play has already shown it; Play shows it and starts its
+    /// animation.
     /// </summary>
     private void Start() {
-        gameObject.SetActive(false);
+        if (!m_played)
+            gameObject.SetActive(false);
     }
 
     public void Play() {
+        m_played = true;
         gameObject.SetActive(true);
         switch (Type) {
             case ArrowType.UP:

@@ -11,6 +11,11 @@ public class ColorSchemeBackground : MonoBehaviour {
         UpdateBackground();
     }
 
+    private void OnDestroy()
+    {
+        GameController.ColorSchemeChanged -= ColorSchemeChanged;
+    }
+
     void ColorSchemeChanged(ColorScheme colorScheme)
     {
         UpdateBackground();

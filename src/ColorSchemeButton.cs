@@ -15,6 +15,11 @@ public class ColorSchemeButton : MonoBehaviour
         UpdateColors();
     }
 
+    private void OnDestroy()
+    {
+        GameController.ColorSchemeChanged -= ColorSchemeChanged;
+    }
+
     private void ColorSchemeChanged(ColorScheme colorScheme)
     {
         UpdateColors();

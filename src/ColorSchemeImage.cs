@@ -14,6 +14,11 @@ public class ColorSchemeImage : MonoBehaviour
         SetTextColor(Color.GetColor());
     }
 
+    private void OnDestroy()
+    {
+        GameController.ColorSchemeChanged -= ColorSchemeChanged;
+    }
+
     private void ColorSchemeChanged(ColorScheme colorScheme)
     {
         SetTextColor(Color.GetColor());

@@ -13,6 +13,11 @@ public class ColorSchemeText : MonoBehaviour {
         SetTextColor(Color.GetColor());
     }
 
+    private void OnDestroy()
+    {
+        GameController.ColorSchemeChanged -= ColorSchemeChanged;
+    }
+
     private void ColorSchemeChanged(ColorScheme colorScheme)
     {
         SetTextColor(Color.GetColor());

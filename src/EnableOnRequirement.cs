@@ -22,8 +22,7 @@ public class EnableOnRequirement : MonoBehaviour
 
 			if (m_requirement.Check())
 				gameObject.SetActive(true);
-			else
-				m_requirement.OnRequirementResultChanged += RequirementResultChanged;
+			m_requirement.OnRequirementResultChanged += RequirementResultChanged;
 		}
     }
 

@@ -9,6 +9,11 @@ public class ErrorListener : MonoBehaviour
         Application.logMessageReceived += OnMassage;
     }
 	
+	void OnDestroy ()
+	{
+		Application.logMessageReceived -= OnMassage;
+	}
+
 	void OnMassage (string logString, string stackTrace, LogType t) 
 	{
       

@@ -11,12 +11,13 @@ public class GameLogger : MonoBehaviour
     private Text m_debugText;
     private int m_count;
     private Dictionary<string, int> m_messages = new Dictionary<string, int>();
+    private Application.LogCallback m_onLog;
     private void Awake()
     {
         m_debugText = GetComponent<Text>();
         // Subscribes before the object is deactivated, so messages are still collected while
         // hidden.
-        Application.logMessageReceived += (string logString, string stackTrace, LogType t) =>
+        Application.logMessageReceived += m_onLog = (string logString, string stackTrace, LogType t) =>
         {
             // Identical message and stack trace are merged into one line with a repeat count.
             if (!m_messages.ContainsKey(logString + stackTrace))
@@ -42,5 +43,9 @@ public class GameLogger : MonoBehaviour
     }
     private void Start()
     {
+    }
+    private void OnDestroy()
+    {
+        Application.logMessageReceived -= m_onLog;
     }
 }

@@ -18,6 +18,10 @@ public class GoldCounter : MonoBehaviour
         m_previousValue = m_goldState.Value;
         SetText(m_goldState.Value);
     }
+    private void OnDestroy()
+    {
+        m_goldState.OnStateChanged -= OnStateChange;
+    }
     private void SetText(float v)
     {
         // Thousands separators, with a leading minus for negatives, e.g. "GOLD: 1,250".

@@ -33,6 +33,11 @@ public class ImpactIcon : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             m_impact.GetState("duration_left").OnStateChanged += OnStateChanged;
         }
     }
+    private void OnDestroy()
+    {
+        if (m_impact != null)
+            m_impact.GetState("duration_left").OnStateChanged -= OnStateChanged;
+    }
     private void OnStateChanged(State state)
     {
         if (m_impact == null || m_animator == null)

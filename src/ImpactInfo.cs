@@ -15,8 +15,10 @@ public class ImpactInfo : MonoBehaviour
         {
             return;
         }
+        // The previous impact's subscription is removed, so only the shown impact updates the days.
+        if (m_impact != null)
+            m_impact.GetState("duration_left").OnStateChanged -= OnDurationLeftChange;
         m_impact = i;
-        // Each call adds another subscription, which is removed only in Hide.
         m_impact.GetState("duration_left").OnStateChanged += OnDurationLeftChange;
         gameObject.SetActive(true);
         m_name.text = LanguageController.GetStringByID(i.ID).ToUpper();

@@ -54,8 +54,7 @@ public class JobScreen : MonoBehaviour
     }
 
     /// <summary>
-    /// The empty text is shown as soon as any one row hides, even if other rows are still visible;
-    /// it does not check the remaining rows.
+    /// The empty text is shown when a row hides and no other row is still visible.
     /// </summary>
     private void OnElementStateUpdate(State s,EntityElement e)
     {
@@ -65,7 +64,7 @@ public class JobScreen : MonoBehaviour
             if (e.gameObject.activeSelf && s.Value == 0)
             {
                 e.gameObject.SetActive(false);
-                m_noItemsText.SetActive(true);
+                m_noItemsText.SetActive(!m_allElements.Exists(a => a.gameObject.activeSelf));
             }
             else if (!e.gameObject.activeSelf && s.Value > 0)
             {

@@ -32,9 +32,15 @@ public class MoneyChange : MonoBehaviour
 
     }
 
+    private void OnDestroy()
+    {
+        m_dayState.OnStateChanged -= OnDayChange;
+        GameController.OnGameRestart -= OnRestart;
+    }
+
     private void OnRestart()
     {
-        m_previousDay = m_currentDay = 0;
+        m_previousDay = m_currentDay = m_moneyState.Value;
         UpdateValue();
     }
 

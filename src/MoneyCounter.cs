@@ -26,7 +26,7 @@ public class MoneyCounter : MonoBehaviour
 
     void Start()
     {
-        m_previousValue = m_moneyState.Value;
+        m_currentValue = m_previousValue = m_moneyState.Value;
         SetText(m_moneyState.Value);
     }
 

@@ -16,7 +16,7 @@ public class MultiImageButton : Button {
 		{
 			// When no graphics are assigned, every Graphic under the target graphic's parent is
 			// used, including siblings and their children.
-			if(m_graphics == null)
+			if(m_graphics == null || m_graphics.Length == 0)
 				m_graphics = targetGraphic.transform.parent.GetComponentsInChildren<Graphic>();
 			
 			return m_graphics;

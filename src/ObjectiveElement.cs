@@ -42,10 +42,11 @@ public class ObjectiveElement : MonoBehaviour
         }
         set
         {
-            // Reassigning the same objective is a no-op; a different one subscribes again without
-            // unsubscribing from the previous objective's events.
+            // Reassigning the same objective is a no-op; a different one first leaves the previous
+            // objective's events.
             if (m_currentObjective != value)
             {
+                UnsubscribeObjective();
                 m_currentObjective = value;
                 InitObjective();
             }
@@ -53,6 +54,20 @@ public class ObjectiveElement : MonoBehaviour
     }
 
     #endregion
+
+    private void OnDestroy()
+    {
+        UnsubscribeObjective();
+    }
+
+    private void UnsubscribeObjective()
+    {
+        if (m_currentObjective != null)
+        {
+            m_currentObjective.OnOpenChanged -= OnOpen;
+            m_currentObjective.OnAchieveChanged -= OnAchieveChanged;
+        }
+    }
 
     private void InitObjective()
     {

@@ -51,6 +51,11 @@ public class ProgressView : MonoBehaviour
 
     private float m_hideDelay = 0f;
 
+    private void OnDestroy()
+    {
+        m_viewsPool.Remove(this);
+    }
+
     /// <summary>
     /// Holds full opacity for value seconds before fading. Calling it again restarts the delay.
     /// </summary>

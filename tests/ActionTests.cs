@@ -26,6 +26,8 @@ public class ActionTests
             PlayKit.Needs(50f);
             GameFixture.SetValue("money", 100f);
             float day = V("day"), taps = V("taps");
+            Func<int> arrowsUp = () => GameObject.Find("MoneyArrows").GetComponentsInChildren<ChangeValueArrow>().Count(a => a.Type == ChangeValueArrow.ArrowType.UP);
+            int shown = arrowsUp();
 
             m_game.Tap("earn_some_money");
 
@@ -36,6 +38,10 @@ public class ActionTests
             Assert.Equal(day + 1, V("day"));
             Assert.Contains("DAY: " + (int)(day + 1), m_game.Look());
             Assert.Contains("[earn_some_money]\n  E A R N   S O M E   M O N E Y\n  Tap fast for a bonus. Costs energy and makes you hungry.\n  +$20", m_game.Look());
+            // Each gain shows an up arrow in the header, a new arrow as well as one taken from the pool.
+            m_game.Tap("earn_some_money");
+            m_game.Wait(0.1f);
+            Assert.Equal(shown + 2, arrowsUp());
         }
     }
 

@@ -171,8 +171,10 @@ public class SaveTests
 
             game.Send("click ScreenSettings");
             game.Send("click Restart");
+            int restartAt = game.Output.Length;
             game.Send("click ConfirmYes");
             string restarted = Survey(game, "restarted", 3f, out int restartedMoney);
+            Assert.DoesNotContain("/ Day", game.Output.Substring(restartAt)); // the new game has no money change yet
             Assert.Equal(fresh, restarted);
             Assert.InRange(restartedMoney, freshMoney - 2, freshMoney + 2);
             // The new game holds no job of the old one, so it can take one.

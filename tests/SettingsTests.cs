@@ -169,10 +169,16 @@ public class SettingsTests : CalmGameTest
         Assert.DoesNotContain(note, m_game.Look());
         Player.Instance.AddItem("time_machine");
         Assert.Contains(note, m_game.Look());
-        if (!owned)
-        {
-            Player.Instance.RemoveItem("time_machine");
-            Assert.DoesNotContain(note, m_game.Look());
-        }
+        // An object whose requirement already holds at its start still follows the requirement.
+        var shown = new GameObject("ShownWhileOwned").AddComponent<EnableOnRequirement>();
+        shown.Requirement = "item.time_machine.count > 0";
+        m_game.Wait(0.1f);
+        Assert.True(shown.gameObject.activeSelf);
+        Player.Instance.RemoveItem("time_machine");
+        Assert.DoesNotContain(note, m_game.Look());
+        Assert.False(shown.gameObject.activeSelf);
+        UnityEngine.Object.Destroy(shown.gameObject);
+        if (owned)
+            Player.Instance.AddItem("time_machine");
     }
 }
