@@ -178,13 +178,13 @@ public class ActionButton : MonoBehaviour {
         foreach (Command c in m_action.Commands) {
             Entity entity = null;
             if (c.State == "experience") {
-                EntityCommand fc = c as EntityCommand;
+                EntityCommand entityCommand = c as EntityCommand;
                 if (c.GetType() == typeof(ItemCommand)) {
-                    entity = GameData.GetItem(fc.ID);
+                    entity = GameData.GetItem(entityCommand.ID);
                 } else if (c.GetType() == typeof(JobCommand)) {
-                    entity = GameData.GetJob(fc.ID);
+                    entity = GameData.GetJob(entityCommand.ID);
                 } else if (c.GetType() == typeof(ActivityCommand)) {
-                    entity = GameData.GetActivity(fc.ID);
+                    entity = GameData.GetActivity(entityCommand.ID);
                 }
             }
 
@@ -238,10 +238,10 @@ public class ActionButton : MonoBehaviour {
             return;
         }
 
-        bool b = Action.CheckCommandsRequirements();
+        bool requirementsPass = Action.CheckCommandsRequirements();
 
-        if (b != m_btn.interactable) {
-            m_btn.interactable = b;
+        if (requirementsPass != m_btn.interactable) {
+            m_btn.interactable = requirementsPass;
         }
 
         m_dirty = false;

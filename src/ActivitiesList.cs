@@ -22,31 +22,31 @@ public class ActivitiesList : MonoBehaviour {
     }
 
     private void InitAll() {
-        bool b1 = true;
+        bool firstColor = true;
         foreach (KeyValuePair<string, Entity> pair in GameData.Activities) {
-            Entity I = pair.Value;
-            if (!I.IsVisible) {
+            Entity entity = pair.Value;
+            if (!entity.IsVisible) {
                 continue;
             }
 
-            EntityElement itemElement = Instantiate(m_elementPrefab);
-            itemElement.transform.SetParent(m_parent);
-            itemElement.transform.localScale = Vector3.one;
-            itemElement.transform.localPosition = Vector3.zero;
-            itemElement.name = I.ID;
-            itemElement.gameObject.SetActive(false);
-            itemElement.CurrentEntity = I;
-            itemElement.SetBorderColor(b1 ? m_color1 : m_color2);
-            m_allElements.Add(itemElement);
-            itemElement.OnElementStateChanged += OnElementStateUpdate;
+            EntityElement element = Instantiate(m_elementPrefab);
+            element.transform.SetParent(m_parent);
+            element.transform.localScale = Vector3.one;
+            element.transform.localPosition = Vector3.zero;
+            element.name = entity.ID;
+            element.gameObject.SetActive(false);
+            element.CurrentEntity = entity;
+            element.SetBorderColor(firstColor ? m_color1 : m_color2);
+            m_allElements.Add(element);
+            element.OnElementStateChanged += OnElementStateUpdate;
             // Rows with a count of zero stay hidden until a count change shows them through
             // OnElementStateUpdate.
             if (pair.Value.States["count"].Value > 0) {
-                itemElement.gameObject.SetActive(true);
-                UpdateColorsAndNotItemsText();
+                element.gameObject.SetActive(true);
+                UpdateColorsAndNoItemsText();
             }
 
-            b1 = !b1;
+            firstColor = !firstColor;
         }
     }
 
@@ -54,20 +54,20 @@ public class ActivitiesList : MonoBehaviour {
     /// Colours only the active rows in turn, so hidden rows do not break the alternation. The
     /// empty-list text is shown only when no row is active.
     /// </summary>
-    private void UpdateColorsAndNotItemsText() {
-        bool b1 = true;
-        bool b2 = false;
+    private void UpdateColorsAndNoItemsText() {
+        bool firstColor = true;
+        bool anyActive = false;
         foreach (EntityElement e in m_allElements) {
             if (e.gameObject.activeSelf) {
-                e.SetBorderColor(b1 ? m_color1 : m_color2);
-                b1 = !b1;
-                b2 = true;
+                e.SetBorderColor(firstColor ? m_color1 : m_color2);
+                firstColor = !firstColor;
+                anyActive = true;
             }
         }
 
-        if (!b2 && !m_noItemsText.activeSelf) {
+        if (!anyActive && !m_noItemsText.activeSelf) {
             m_noItemsText.SetActive(true);
-        } else if (b2 && m_noItemsText.activeSelf) {
+        } else if (anyActive && m_noItemsText.activeSelf) {
             m_noItemsText.SetActive(false);
         }
     }
@@ -78,10 +78,10 @@ public class ActivitiesList : MonoBehaviour {
             // not redo the colours.
             if (e.gameObject.activeSelf && s.Value == 0) {
                 e.gameObject.SetActive(false);
-                UpdateColorsAndNotItemsText();
+                UpdateColorsAndNoItemsText();
             } else if (!e.gameObject.activeSelf && s.Value > 0) {
                 e.gameObject.SetActive(true);
-                UpdateColorsAndNotItemsText();
+                UpdateColorsAndNoItemsText();
             }
         }
     }

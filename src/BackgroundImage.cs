@@ -31,7 +31,7 @@ public class BackgroundImage : MonoBehaviour {
 
         // The camera is enabled briefly so Render works even while it is off, and the previous
         // state is restored afterwards.
-        bool b = m_mainCamera.enabled;
+        bool wasEnabled = m_mainCamera.enabled;
         m_mainCamera.enabled = true;
         if (clear) {
             Clear();
@@ -40,7 +40,7 @@ public class BackgroundImage : MonoBehaviour {
         // Reuses the current RenderTexture unless Clear was requested, which forces a new one, for
         // example after a size change.
         m_backgroundImage.texture = RTImage(m_mainCamera, m_backgroundImage.texture as RenderTexture);
-        m_mainCamera.enabled = b;
+        m_mainCamera.enabled = wasEnabled;
     }
 
     public void Clear() {

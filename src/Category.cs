@@ -97,8 +97,8 @@ public class Category : MonoBehaviour {
             GameAction a = e.Value;
             // Actions with no category go to the "general" category.
             if (a.Category.ToLower() == Name || (Name == "general" && a.Category == string.Empty)) {
-                ActionButton i = CreateButton(a);
-                InitRequirementsDelegate(i);
+                ActionButton button = CreateButton(a);
+                InitRequirementsDelegate(button);
             }
         }
     }
@@ -128,14 +128,14 @@ public class Category : MonoBehaviour {
     /// </summary>
     protected virtual void InitRequirementsDelegate(ActionButton btn) {
         foreach (Requirement requirement in btn.Action.Requirements) {
-            requirement.OnRequirementResultChanged += requirement1 => {
+            requirement.OnRequirementResultChanged += changedRequirement => {
                 if (!CategoryEnabled) {
                     return;
                 }
 
                 // One failing requirement hides the button at once, but a passing one shows it
                 // only if all requirements pass.
-                if (!requirement1.Check()) {
+                if (!changedRequirement.Check()) {
                     if (btn.gameObject.activeSelf) {
                         btn.gameObject.SetActive(false);
                     }
@@ -148,10 +148,10 @@ public class Category : MonoBehaviour {
 
     protected virtual void UpdateAllButtons() {
         foreach (ActionButton button in m_allButtons) {
-            bool b = button.Action.CheckRequirements();
-            if (b && !button.gameObject.activeSelf) {
+            bool requirementsPass = button.Action.CheckRequirements();
+            if (requirementsPass && !button.gameObject.activeSelf) {
                 button.gameObject.SetActive(true);
-            } else if (!b && button.gameObject.activeSelf) {
+            } else if (!requirementsPass && button.gameObject.activeSelf) {
                 button.gameObject.SetActive(false);
             }
         }

@@ -197,17 +197,13 @@ public class Chat : MonoBehaviourSingleton<Chat>
         int result;
         using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
         {
-            using AndroidJavaObject @static = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
-            using AndroidJavaObject androidJavaObject = @static.Get<AndroidJavaObject>("mUnityPlayer");
-            using AndroidJavaObject androidJavaObject2 = androidJavaObject.Call<AndroidJavaObject>("getView", new object[0]);
-            using (AndroidJavaObject androidJavaObject3 = new AndroidJavaObject("android.graphics.Rect", new object[0]))
+            using AndroidJavaObject activity = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
+            using AndroidJavaObject unityPlayer = activity.Get<AndroidJavaObject>("mUnityPlayer");
+            using AndroidJavaObject view = unityPlayer.Call<AndroidJavaObject>("getView");
+            using (AndroidJavaObject rect = new AndroidJavaObject("android.graphics.Rect"))
             {
-                androidJavaObject2.Call("getWindowVisibleDisplayFrame", new object[]
-                {
-                    androidJavaObject3
-                });
-                int num = Screen.height - androidJavaObject3.Call<int>("height", new object[0]);
-                result = num;
+                view.Call("getWindowVisibleDisplayFrame", rect);
+                result = Screen.height - rect.Call<int>("height");
             }
         }
         return result;

@@ -11,7 +11,7 @@ public class ColorSchemeImage : MonoBehaviour
     {
         GameController.ColorSchemeChanged += ColorSchemeChanged;
         // Colour is applied on Awake and again on each scheme change.
-        SetTextColor(Color.GetColor());
+        SetImageColor(Color.GetColor());
     }
 
     private void OnDestroy()
@@ -21,10 +21,10 @@ public class ColorSchemeImage : MonoBehaviour
 
     private void ColorSchemeChanged(ColorScheme colorScheme)
     {
-        SetTextColor(Color.GetColor());
+        SetImageColor(Color.GetColor());
     }
 
-    private void SetTextColor(Color c)
+    private void SetImageColor(Color c)
     {
         var image = GetComponent<Image>();
         image.color = c;

@@ -6,15 +6,15 @@ public class ErrorListener : MonoBehaviour
     void Start () 
     {
         // Subscribes to every log message, but the handler does nothing.
-        Application.logMessageReceived += OnMassage;
+        Application.logMessageReceived += OnMessage;
     }
 	
 	void OnDestroy ()
 	{
-		Application.logMessageReceived -= OnMassage;
+		Application.logMessageReceived -= OnMessage;
 	}
 
-	void OnMassage (string logString, string stackTrace, LogType t) 
+	void OnMessage (string logString, string stackTrace, LogType t) 
 	{
       
 	}

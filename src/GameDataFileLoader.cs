@@ -11,7 +11,6 @@ using CodeStage.AntiCheat.ObscuredTypes;
 /// </summary>
 public class GameDataFileLoader: MonoBehaviour
 {
-    private static Dictionary<string, int> hw;
     /// <summary>
     /// Files are parsed in array order, and an id seen in an earlier file turns later entries with
     /// that id into edits of the existing object, so the order of the files matters.
@@ -123,16 +122,16 @@ public class GameDataFileLoader: MonoBehaviour
             string category = n.Attributes["category"] != null ? n.Attributes["category"].Value : string.Empty;
             float delay = n.Attributes["delay"] != null ? float.Parse(n.Attributes["delay"].Value, CultureInfo.InvariantCulture) : 0;
             
-            GameAction actionNode = new GameAction(ActionID, category, delay);
+            GameAction action = new GameAction(ActionID, category, delay);
             foreach (Command com in ParseCommands(n["commands"]))
             {
-                actionNode.AddCommand(com);
+                action.AddCommand(com);
             }
             foreach (Requirement req in ParseRequirements(n["requirements"]))
             {
-                actionNode.AddRequirement(req);
+                action.AddRequirement(req);
             }
-            GameData.Actions.Add(ActionID, actionNode);
+            GameData.Actions.Add(ActionID, action);
         }
     }
     private static void InitItems(XmlNode node)
@@ -394,8 +393,7 @@ public class GameDataFileLoader: MonoBehaviour
             //Modificate  impact
             if (GameData.Impacts.ContainsKey(id))
             {
-                Impact caeser = GameData.Impacts[id] as Impact;
-                caeser.InitBasicStates();
+                GameData.Impacts[id].InitBasicStates();
                 continue;
             }
             //Create Impact
@@ -536,7 +534,7 @@ public class GameDataFileLoader: MonoBehaviour
             {
                 commandValue = ReplaceBoolSymbols(commandValue);
             }
-            bool isGetMoudifier = child.Attributes["value"] != null && child.Attributes["value"].Value.Contains("%");
+            bool isPercent = child.Attributes["value"] != null && child.Attributes["value"].Value.Contains("%");
             bool allowUndo = child.Attributes["undo"] != null && bool.Parse(child.Attributes["undo"].Value);
             // Requirements are honoured unless requirement="false" is given; visible likewise
             // defaults to true.
@@ -548,12 +546,12 @@ public class GameDataFileLoader: MonoBehaviour
                 switch (type)
                 {
                     // A player type other than "set" or "change" keeps the Change default.
-                    case "set": cType = (isGetMoudifier) ? PlayerCommandType.SetPercent : PlayerCommandType.Set; break;
-                    case "change": cType = (isGetMoudifier) ? PlayerCommandType.ChangePercent : PlayerCommandType.Change; break;
+                    case "set": cType = (isPercent) ? PlayerCommandType.SetPercent : PlayerCommandType.Set; break;
+                    case "change": cType = (isPercent) ? PlayerCommandType.ChangePercent : PlayerCommandType.Change; break;
                 }
                 // The multiply flag defaults to true when the attribute is absent.
-                bool ballance = child.Attributes["multiply"] == null || Convert.ToBoolean(child.Attributes["multiply"].Value);
-                com = new PlayerCommand(cType, state, commandValue, ballance);
+                bool canBeMultiplied = child.Attributes["multiply"] == null || Convert.ToBoolean(child.Attributes["multiply"].Value);
+                com = new PlayerCommand(cType, state, commandValue, canBeMultiplied);
             }
             else if (child.Name == "event")
             {
@@ -572,8 +570,8 @@ public class GameDataFileLoader: MonoBehaviour
                 EntityCommandType cType = EntityCommandType.Change;
                 switch (type)
                 {
-                    case "set": cType = (isGetMoudifier) ? EntityCommandType.SetPercent : EntityCommandType.Set; break;
-                    case "change": cType = (isGetMoudifier) ? EntityCommandType.ChangePercent : EntityCommandType.Change; break;
+                    case "set": cType = (isPercent) ? EntityCommandType.SetPercent : EntityCommandType.Set; break;
+                    case "change": cType = (isPercent) ? EntityCommandType.ChangePercent : EntityCommandType.Change; break;
                     case "add": cType = EntityCommandType.Add; break;
                     case "remove": cType = EntityCommandType.Remove; break;
                     case "levelup": cType = EntityCommandType.LevelUp; break;

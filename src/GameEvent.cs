@@ -203,8 +203,8 @@ public class GameEvent
                 {
                     c.Execute(1);
                 }
-                var happend = GetState("happened");
-                happend.Value += 1;
+                var happened = GetState("happened");
+                happened.Value += 1;
                 // The analytics event carries the current day as its value.
                 GameAnalyticsSDK.GameAnalytics.NewDesignEvent("Event:happened:" + ID, Player.Instance.Day);
                 if (OnEvent != null)

@@ -43,7 +43,7 @@ public class ItemsList : MonoBehaviour
             newListElement.gameObject.SetActive(false);
             newListElement.CurrentEntity = e;
 
-            // Initial colors follow all visible items; UpdateColorsAndNotItemsText reassigns them
+            // Initial colors follow all visible items; UpdateColorsAndNoItemsText reassigns them
             // over shown ones only.
             newListElement.SetBorderColor(color ? m_color1 : m_color2);
 
@@ -52,7 +52,7 @@ public class ItemsList : MonoBehaviour
             if (item.Value.States["count"].Value > 0)
             {
                 newListElement.gameObject.SetActive(true);
-                UpdateColorsAndNotItemsText();
+                UpdateColorsAndNoItemsText();
             }
 
             color = !color;
@@ -62,7 +62,7 @@ public class ItemsList : MonoBehaviour
     /// <summary>
     /// Colors alternate over visible elements only, so hiding a row does not break the striping.
     /// </summary>
-    private void UpdateColorsAndNotItemsText()
+    private void UpdateColorsAndNoItemsText()
     {
         bool color = true;
         bool hasActiveChilds = false;
@@ -99,12 +99,12 @@ public class ItemsList : MonoBehaviour
             if (e.gameObject.activeSelf && (float)s.Value == 0)
             {
                 e.gameObject.SetActive(false);
-                UpdateColorsAndNotItemsText();
+                UpdateColorsAndNoItemsText();
             }
             else if (!e.gameObject.activeSelf && (float)s.Value > 0)
             {
                 e.gameObject.SetActive(true);
-                UpdateColorsAndNotItemsText();
+                UpdateColorsAndNoItemsText();
             }
         }
     }

@@ -33,7 +33,7 @@ public class JobList : MonoBehaviour
     private void InitAll()
     {
         // Stripe parity here counts hidden rows too, so visible rows can repeat a colour until
-        // UpdateColorsAndNotItemsText re-stripes only the active ones.
+        // UpdateColorsAndNoItemsText re-stripes only the active ones.
         bool odd = true;
 
         foreach (var v in GameData.Jobs)
@@ -93,7 +93,7 @@ public class JobList : MonoBehaviour
             if (v.Value.States["count"].Value > 0)
             {
                 element.gameObject.SetActive(true);
-                UpdateColorsAndNotItemsText();
+                UpdateColorsAndNoItemsText();
             }
 
             odd = !odd;
@@ -104,7 +104,7 @@ public class JobList : MonoBehaviour
     /// Re-stripes only active rows, so after a row hides the remaining visible rows still
     /// alternate, and toggles the empty text only when its state actually differs.
     /// </summary>
-    private void UpdateColorsAndNotItemsText()
+    private void UpdateColorsAndNoItemsText()
     {
         bool odd = true;
         bool alive = false;
@@ -140,12 +140,12 @@ public class JobList : MonoBehaviour
             if (e.gameObject.activeSelf && s.Value == 0)
             {
                 e.gameObject.SetActive(false);
-                UpdateColorsAndNotItemsText();
+                UpdateColorsAndNoItemsText();
             }
             else if (!e.gameObject.activeSelf && s.Value > 0)
             {
                 e.gameObject.SetActive(true);
-                UpdateColorsAndNotItemsText();
+                UpdateColorsAndNoItemsText();
             }
         }
     }

@@ -71,31 +71,31 @@ public class Language
 
     string GetPath(string file)
     {
-        string f = string.Empty;
+        string path = string.Empty;
 
         // On Android, streaming assets sit inside the package and can't be opened by path. The
         // file is read with WWW and copied to persistentDataPath/db, which each load overwrites.
         if (Application.platform == RuntimePlatform.Android)
         {
-            string file1 = Path.Combine(Application.streamingAssetsPath, file);
+            string loadingPath = Path.Combine(Application.streamingAssetsPath, file);
 
-            WWW reader = new WWW(file1);
+            WWW reader = new WWW(loadingPath);
             while (!reader.isDone) { }
 
-            string p = Application.persistentDataPath + "/db";
-            File.WriteAllBytes(p, reader.bytes);
+            string filepath = Application.persistentDataPath + "/db";
+            File.WriteAllBytes(filepath, reader.bytes);
 
-            f = p;
+            path = filepath;
         }
         else if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            f = Path.Combine(Application.streamingAssetsPath, file);
+            path = Path.Combine(Application.streamingAssetsPath, file);
         }
         else
         {
-            f = Path.Combine(Application.streamingAssetsPath, file);
+            path = Path.Combine(Application.streamingAssetsPath, file);
         }
 
-        return f;
+        return path;
     }
 }

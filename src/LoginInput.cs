@@ -118,9 +118,9 @@ public class LoginInput : MonoBehaviour
             JObject json = JObject.Parse (msg.DataAsString);
             // Results for an older name are ignored, so a late reply cannot enable Save for text
             // already changed.
-            bool v = System.Convert.ToBoolean (json["result"]) && json["name"].ToString () == m_inputField.text;
-            m_saveButton.interactable = v;
-            m_wrongNicknameText.gameObject.SetActive (!v);
+            bool nameAccepted = System.Convert.ToBoolean (json["result"]) && json["name"].ToString () == m_inputField.text;
+            m_saveButton.interactable = nameAccepted;
+            m_wrongNicknameText.gameObject.SetActive (!nameAccepted);
         }
     }
 }

@@ -40,16 +40,16 @@ public class MenuController : MonoBehaviourSingleton<MenuController>
 		}
 
 		// Matching is by exact type, so a subclass of T is not found. The first match wins.
-		MenuBehaviour type = Instance.m_allMenus.Find((x) => x.GetType() == typeof(T));
+		MenuBehaviour menu = Instance.m_allMenus.Find((x) => x.GetType() == typeof(T));
 
-		if (type == null)
+		if (menu == null)
 		{
 			Debug.LogWarning("Not found menu " + typeof(T));
-			return type as T;
+			return menu as T;
 		}
 
-		Instance.OpenMenu(type, showCloseButton);
-		return type as T;
+		Instance.OpenMenu(menu, showCloseButton);
+		return menu as T;
 	}
 
 	public static void Close()
@@ -67,7 +67,7 @@ public class MenuController : MonoBehaviourSingleton<MenuController>
 
 		System.Reflection.MethodInfo methodInfo = typeof(MenuController).GetMethod("Open", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public);
 		System.Reflection.MethodInfo generic = methodInfo.MakeGenericMethod(t);
-		object result = generic.Invoke(this, new object[] { true });
+		generic.Invoke(this, new object[] { true });
 	}
 
 	public void OpenWithoutCloseButton(string type)
@@ -76,7 +76,7 @@ public class MenuController : MonoBehaviourSingleton<MenuController>
 
 		System.Reflection.MethodInfo methodInfo = typeof(MenuController).GetMethod("Open", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public);
 		System.Reflection.MethodInfo generic = methodInfo.MakeGenericMethod(t);
-		object result = generic.Invoke(this, new object[] { false });
+		generic.Invoke(this, new object[] { false });
 	}
 
 	public static void CloseAll()

@@ -119,7 +119,7 @@ public class MessageBubble : MonoBehaviour
         MonoBehaviourSingleton<Chat>.Instance.OpenChatActions (Message);
     }
 
-    void ReplayToPlayer (string name)
+    void ReplyToPlayer (string name)
     {
         MonoBehaviourSingleton<Chat>.Instance.InsertIntoInputField (string.Format ("@{0}, ", name));
     }

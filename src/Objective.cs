@@ -63,10 +63,10 @@ public class Objective
 	{
 		foreach (KeyValuePair<string, State> state in States)
 		{
-			float state2;
-			if (SaveGameSystem.Instance.GetLoadedStates($"{GetType().ToString().ToLower()}.{ID}.{state.Value.Name}", out state2))
+			float value;
+			if (SaveGameSystem.Instance.GetLoadedStates($"{GetType().ToString().ToLower()}.{ID}.{state.Value.Name}", out value))
 			{
-				state.Value.Value = state2;
+				state.Value.Value = value;
 			}
 		}
 		CheckRequirementsToOpen();
@@ -187,8 +187,7 @@ public class Objective
 		{
 			return;
 		}
-		bool flag = CheckRequirementsToOpen();
-		Open = flag;
+		Open = CheckRequirementsToOpen();
 		// Opening and achieving can happen in the same change.
 		if (Open && CheckRequirementsToAchieve())
 		{

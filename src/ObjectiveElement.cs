@@ -30,7 +30,7 @@ public class ObjectiveElement : MonoBehaviour
 
     private Objective                   m_currentObjective;
 
-    private TwitterShare m_tiwtterShareBtn;
+    private TwitterShare m_twitterShareBtn;
     
 
     #region Properties
@@ -79,12 +79,12 @@ public class ObjectiveElement : MonoBehaviour
         m_achieveText.gameObject.SetActive(false);
         // The share button is found among children and kept hidden until the objective is
         // achieved.
-        m_tiwtterShareBtn = GetComponentInChildren<TwitterShare>();
-        if (m_tiwtterShareBtn != null)
+        m_twitterShareBtn = GetComponentInChildren<TwitterShare>();
+        if (m_twitterShareBtn != null)
         {
             string text = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(LanguageController.GetStringByID("objective_achieved")) + LanguageController.GetStringByID(m_currentObjective.ID);
-            m_tiwtterShareBtn.gameObject.SetActive(false);
-            m_tiwtterShareBtn.Text = text;
+            m_twitterShareBtn.gameObject.SetActive(false);
+            m_twitterShareBtn.Text = text;
         }
 
         if (CurrentObjective.Achieved == true)
@@ -199,9 +199,9 @@ public class ObjectiveElement : MonoBehaviour
             if (m_achieveCanvasGroup.alpha != 0.5f)
                 m_achieveCanvasGroup.alpha = 0.5f;
 
-            if(m_tiwtterShareBtn != null)
+            if(m_twitterShareBtn != null)
             {
-                m_tiwtterShareBtn.gameObject.SetActive(true);
+                m_twitterShareBtn.gameObject.SetActive(true);
             }
         }
     }

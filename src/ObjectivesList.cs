@@ -61,7 +61,7 @@ public class ObjectivesList : MonoBehaviour
 
         foreach (var v in GameData.Objectives)
         {
-            Objective Objective = v.Value;
+            Objective objective = v.Value;
 
             if (!v.Value.IsVisible)
                 continue;
@@ -69,12 +69,12 @@ public class ObjectivesList : MonoBehaviour
             var element = Instantiate(m_elementPrefab);
             // Assigning the objective first runs its setup, which may activate the row; the
             // SetActive below then overrides that with the open or achieved state.
-            element.CurrentObjective = Objective;
+            element.CurrentObjective = objective;
             element.transform.SetParent(m_parent);
             element.transform.localScale = Vector3.one;
             element.transform.localPosition = Vector3.zero;
 
-            element.name = Objective.ID;
+            element.name = objective.ID;
 
             element.gameObject.SetActive(element.CurrentObjective.Achieved || element.CurrentObjective.Open);
             if(!element.CurrentObjective.Achieved && element.CurrentObjective.Open)
@@ -89,7 +89,7 @@ public class ObjectivesList : MonoBehaviour
         }
     }
 
-    private void UpdateColorsAndNotItemsText()
+    private void UpdateColorsAndNoItemsText()
     {
         bool odd = true;
         bool alive = false;

@@ -18,7 +18,7 @@ public class OfflineIncome : MonoBehaviour
     private GameObject m_content;
     [SerializeField]
     private Text m_text;
-    private bool m_bonusRevieved;
+    private bool m_bonusReceived;
     private string m_hasSavedTimePrefName = "offlineIncome_hasSevedTime";
     private string m_savedTimePrefName = "offlineIncome_savedTime";
 
@@ -34,16 +34,16 @@ public class OfflineIncome : MonoBehaviour
 
     private void OnGetTime(DateTime? t)
     {
-        if (t.HasValue && !m_bonusRevieved)
+        if (t.HasValue && !m_bonusReceived)
         {
-            bool @bool = ObscuredPrefs.GetBool(m_hasSavedTimePrefName, false);
-            string @string = ObscuredPrefs.GetString(m_savedTimePrefName, string.Empty);
-            if (@string != string.Empty && @bool)
+            bool hasSavedTime = ObscuredPrefs.GetBool(m_hasSavedTimePrefName, false);
+            string savedTime = ObscuredPrefs.GetString(m_savedTimePrefName, string.Empty);
+            if (savedTime != string.Empty && hasSavedTime)
             {
-                m_bonusRevieved = true;
+                m_bonusReceived = true;
                 // The saved string is DateTime.ToBinary as decimal text. Bad text throws, and
                 // OnMessage catches it.
-                DateTime dateTime = DateTime.FromBinary(Convert.ToInt64(@string));
+                DateTime dateTime = DateTime.FromBinary(Convert.ToInt64(savedTime));
                 TimeSpan timeSpan = t.Value.Subtract(dateTime);
                 float minutes = (float)timeSpan.TotalMinutes;
                 StartCoroutine(GiveMoney(minutes));
@@ -55,7 +55,7 @@ public class OfflineIncome : MonoBehaviour
     private IEnumerator GiveMoney(float minutes)
     {
         // Polls in real seconds until the game is neither paused nor loading.
-        while ((!GameController.Instance.IsPaused() && !SaveGameSystem.Instance.IsLoading) == false)
+        while (GameController.Instance.IsPaused() || SaveGameSystem.Instance.IsLoading)
         {
             yield return new WaitForSecondsRealtime(1f);
         }
@@ -148,8 +148,8 @@ public class OfflineIncome : MonoBehaviour
             try
             {
                 JObject jobject = JObject.Parse(msg.DataAsString);
-                string s2 = (string)jobject["server_time"];
-                DateTime gmt = DateTime.Parse(s2);
+                string serverTime = (string)jobject["server_time"];
+                DateTime gmt = DateTime.Parse(serverTime);
                 DateTime time = TimeZone.CurrentTimeZone.ToLocalTime(gmt);
                 // OnGetTime must read the previous saved time before SaveCurrentTime overwrites
                 // it.

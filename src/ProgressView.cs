@@ -143,19 +143,19 @@ public class ProgressView : MonoBehaviour
             {
                 continue;
             }
-            RectTransform trans1 = item.transform as RectTransform;
-            RectTransform trans2 = this.transform as RectTransform;
+            RectTransform otherRect = item.transform as RectTransform;
+            RectTransform ownRect = this.transform as RectTransform;
             // Skips views whose layout has no size yet.
-            if(trans1.rect.width == 0f || trans2.rect.height == 0f)
+            if(otherRect.rect.width == 0f || ownRect.rect.height == 0f)
             {
                 continue;
             }
-            if (RectOverlaps(trans1, trans2))
+            if (RectOverlaps(otherRect, ownRect))
             {
                 Vector3 currentPos = item.transform.localPosition;
                 // Moves the other view below this one with a gap of 7% of this view's height. For
                 // example, a height of 100 puts it 107 lower.
-                currentPos.y = trans2.localPosition.y - trans2.rect.height * 1.07f;
+                currentPos.y = ownRect.localPosition.y - ownRect.rect.height * 1.07f;
                 item.transform.localPosition = currentPos;
             }
         }
