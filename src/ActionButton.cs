@@ -153,7 +153,7 @@ public class ActionButton : MonoBehaviour {
         }
 
         State perClick = Player.Instance.GetPlayerState("taps");
-        perClick.Value = (float) perClick.Value + 1;
+        perClick.Value = perClick.Value + 1;
         Action.Do();
         UpdateProgressViews();
         MonoBehaviourSingleton<GameController>.Instance.UpdateGame();

@@ -86,7 +86,7 @@ public class AdController : MonoBehaviourSingleton<AdController>
     /// </summary>
     void OnInterstitialClosed(object sender, EventArgs args)
     {
-        GameAnalyticsSDK.GameAnalytics.NewDesignEvent("ad:interstitial:closed", (float)Player.Instance.Day);
+        GameAnalyticsSDK.GameAnalytics.NewDesignEvent("ad:interstitial:closed", Player.Instance.Day);
         RequestInterstitial();
     }
     void OnInterstitialOpening(object sender, EventArgs e)

@@ -29,7 +29,7 @@ public class ChatChannelToggle : MonoBehaviour
     private void Awake()
     {
         m_toggle = GetComponent<Toggle>();
-        m_toggle.onValueChanged.AddListener(new UnityEngine.Events.UnityAction<bool>(OnValueChnged));
+        m_toggle.onValueChanged.AddListener(OnValueChnged);
     }
 
     public void SetToggled()

@@ -28,10 +28,8 @@ public class ColorSchemeButton : MonoBehaviour
     void UpdateColors()
     {
         var button = GetComponent<Selectable>();
-        var colors = ColorBlock.defaultColorBlock;
-
         // Starts from the button's own block so fade duration and colour multiplier are kept.
-        colors = button.colors;
+        var colors = button.colors;
         colors.normalColor = Normal.GetColor();
         colors.disabledColor = Disabled.GetColor();
         colors.highlightedColor = Highlighted.GetColor();

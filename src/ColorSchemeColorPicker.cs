@@ -24,7 +24,6 @@ public class ColorSchemeColorPicker
         {
             return Color.black;
         }
-        var col = (Color)info.GetValue(MonoBehaviourSingleton<GameController>.Instance.CurrentColorScheme);
-        return col;
+        return (Color)info.GetValue(MonoBehaviourSingleton<GameController>.Instance.CurrentColorScheme);
     }
 }

@@ -82,7 +82,7 @@ public static class DescriptionHelpers
 
     private static bool IsSetPositive(float value, State current)
     {
-        return current == null ? value >= 0f : value >= (float)current.Value;
+        return current == null ? value >= 0f : value >= current.Value;
     }
 
     #endregion

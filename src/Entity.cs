@@ -209,7 +209,7 @@ public class Entity
 
                 if (key.Value.Name == "level")
                 {
-                    if (state > (float)GetState("max_level").Value)
+                    if (state > GetState("max_level").Value)
                         key.Value.Value = GetState("max_level").Value;
                     // Receive commands are not rerun on load because their effects are already in
                     // the saved states. Only the command lists are rebuilt, for the clamped level.
@@ -334,7 +334,7 @@ public class Entity
         if (!States.ContainsKey(s.Name))
         {
             if (s.Name == "sell_price")
-                AddState(new State("start_sell_price", (float)s.Value));
+                AddState(new State("start_sell_price", s.Value));
 
             States.Add(s.Name, s);
             if (visible && !VisibleStates.Contains(s))
@@ -357,12 +357,12 @@ public class Entity
 
     public virtual int Count()
     {
-        return (int)(float)States["count"].Value;
+        return (int)States["count"].Value;
     }
 
     public virtual int MaxCount()
     {
-        return (int)(float)States["max_count"].Value;
+        return (int)States["max_count"].Value;
     }
 
     public virtual void IncreaseCount()
@@ -373,7 +373,7 @@ public class Entity
         {
             DoReceiveCommands();
             var state = States["count"];
-            state.Value = (float)state.Value + 1f;
+            state.Value = state.Value + 1f;
         }
     }
 
@@ -383,7 +383,7 @@ public class Entity
         {
             UndoReceiveCommands();
             var state = States["count"];
-            state.Value = (float)state.Value - 1f;
+            state.Value = state.Value - 1f;
 
             // Selling the last item resets every state that has a default value, and drops the
             // level back to 1 with no experience.
@@ -408,7 +408,7 @@ public class Entity
 
     public int Level()
     {
-        return (int)(float)States["level"].Value;
+        return (int)States["level"].Value;
     }
 
     public virtual void SetLevel(int i, bool doRecieveCommands = true)
@@ -440,7 +440,7 @@ public class Entity
 
             // The level state is written last, so listeners see the new command lists already in
             // place.
-            States["level"].Value = (float)i;
+            States["level"].Value = i;
         }
     }
 
@@ -475,12 +475,12 @@ public class Entity
 
     public virtual void SetMaxLevel(int l)
     {
-        States["max_level"].Value = (float)l;
+        States["max_level"].Value = l;
     }
 
     public virtual int MaxLevel()
     {
-        return (int)(float)States["max_level"].Value;
+        return (int)States["max_level"].Value;
     }
 
     #endregion
@@ -560,7 +560,7 @@ public class Entity
 
     public float Experience
     {
-        get { return (float)GetState("experience").Value; }
+        get { return GetState("experience").Value; }
         set { GetState("experience").Value = value; }
     }
 

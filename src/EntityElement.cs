@@ -149,7 +149,7 @@ public class EntityElement : MonoBehaviour
         foreach (State s in i.VisibleStates)
         {
             text += text == string.Empty ? string.Empty : "\n";
-            text += string.Format("{0}: {1:#,0.##}", LanguageController.GetStringByID(s.Name).ToUpper(), (float)s.Value);
+            text += string.Format("{0}: {1:#,0.##}", LanguageController.GetStringByID(s.Name).ToUpper(), s.Value);
         }
 
         m_states.gameObject.SetActive(text != string.Empty);
@@ -196,7 +196,7 @@ public class EntityElement : MonoBehaviour
         m_sellButton.gameObject.SetActive(i.Count() > 0 && (price != null || !(i is Item)));
 
         string sell = LanguageController.GetStringByID("sell").ToUpper();
-        m_sellButtonText.text = price != null ? string.Format("{0} {1:$#,0}", sell, (float)price.Value) : sell;
+        m_sellButtonText.text = price != null ? string.Format("{0} {1:$#,0}", sell, price.Value) : sell;
     }
 
     /// <summary>
@@ -236,7 +236,7 @@ public class EntityElement : MonoBehaviour
     private static void Sell(Entity e)
     {
         State price = e.GetState("sell_price");
-        float money = price != null ? (float)price.Value : 0f;
+        float money = price != null ? price.Value : 0f;
         int before = e.Count();
 
         if (e is Job)

@@ -7,8 +7,7 @@ public class ExchangeGoldToMoney
         get
         {
             // Fixed rate: one gold gives 500 money, so 3 gold gives 1500.
-            float rate = 500;
-            return rate;
+            return 500;
         }
     }
 
@@ -27,7 +26,7 @@ public class ExchangeGoldToMoney
             Debug.Log("Not enough gold");
             return;
         }
-        s.Value -= (int)count;
+        s.Value -= count;
         State m = Player.Instance.GetPlayerState("money");
         m.Value += count * ExchangeRate;
     }

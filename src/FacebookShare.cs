@@ -44,7 +44,7 @@ public class FacebookShare : MonoBehaviour
             GameAnalytics.NewDesignEvent("social:FacebookShare");
             State s = Player.Instance.GetPlayerState("gold");
             // A successful share adds 1 gold.
-            s.Value = (float)s.Value + 1f;
+            s.Value = s.Value + 1f;
             gameObject.SetActive(false);
         }
     }

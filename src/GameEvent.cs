@@ -38,7 +38,7 @@ public class GameEvent
     /// <summary>
     /// Throws if the "happened" state has been removed, since GetState returns null.
     /// </summary>
-    public bool IsHappened { get { return (float)GetState("happened").Value > 0; } }
+    public bool IsHappened { get { return GetState("happened").Value > 0; } }
 
     /// <summary>
     /// Subscribes to the save system for the lifetime of the process; no unsubscribe appears here.
@@ -180,15 +180,15 @@ public class GameEvent
     /// </summary>
     public void Do()
     {
-        float chance = (float)GetState("chance").Value;
-        int maxCount = (int)(float)GetState("max_count").Value;
+        float chance = GetState("chance").Value;
+        int maxCount = (int)GetState("max_count").Value;
 
         // A chance of zero or less disables the event before any roll.
         if (chance <= 0) return;
 
         // A max_count of -1 means unlimited; otherwise the event stops once happened reaches it,
         // e.g. max 2 after two firings.
-        if ((float)GetState("happened").Value >= maxCount && maxCount != -1) return;
+        if (GetState("happened").Value >= maxCount && maxCount != -1) return;
 
         // Range starts just above zero so a roll can never pass when chance is 0; chance 1 always
         // passes.

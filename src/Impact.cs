@@ -48,11 +48,11 @@ public class Impact
         {
             // Duration is stored as a float state so it can be saved and loaded with the other
             // states.
-            return (int)(float)GetState("duration_left").Value;
+            return (int)GetState("duration_left").Value;
         }
         private set
         {
-            int prevDuration = (int)(float)GetState("duration_left").Value;
+            int prevDuration = (int)GetState("duration_left").Value;
             // Start and end callbacks fire only on crossing zero, e.g. 0 to 3 raises start and 1
             // to 0 raises end; changes between positive values raise nothing.
             if (prevDuration <= 0 && value > 0 && OnImpactDurationAdd != null)
@@ -63,7 +63,7 @@ public class Impact
             {
                 OnImpactEnd(this);
             }
-            GetState("duration_left").Value = (float)value;
+            GetState("duration_left").Value = value;
         }
     }
 

@@ -33,7 +33,7 @@ public class ImpactInfo : MonoBehaviour
             }
             description += description == string.Empty ? string.Empty : "\n";
             // Each line is colored by sign and shows the per-day amount, e.g. "5 / day".
-            description += string.Format("<color=#{0}>{1:0} / {2}</color>", DescriptionHelpers.ColorToHex((Color32)(DescriptionHelpers.IsCommandPositive(c) ? m_descriptionPositiveColor : m_descriptionNegativeColor)), DescriptionHelpers.GetCommandDescription(c), LanguageController.GetStringByID("day"));
+            description += string.Format("<color=#{0}>{1:0} / {2}</color>", DescriptionHelpers.ColorToHex(DescriptionHelpers.IsCommandPositive(c) ? m_descriptionPositiveColor : m_descriptionNegativeColor), DescriptionHelpers.GetCommandDescription(c), LanguageController.GetStringByID("day"));
         }
         m_description.text = description;
 

@@ -96,12 +96,12 @@ public class ItemsList : MonoBehaviour
         if (s.Name == "count")
         {
             // Toggles visibility only when the count crosses zero, then restripes.
-            if (e.gameObject.activeSelf && (float)s.Value == 0)
+            if (e.gameObject.activeSelf && s.Value == 0)
             {
                 e.gameObject.SetActive(false);
                 UpdateColorsAndNoItemsText();
             }
-            else if (!e.gameObject.activeSelf && (float)s.Value > 0)
+            else if (!e.gameObject.activeSelf && s.Value > 0)
             {
                 e.gameObject.SetActive(true);
                 UpdateColorsAndNoItemsText();

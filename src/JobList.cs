@@ -87,7 +87,7 @@ public class JobList : MonoBehaviour
             element.CurrentEntity = entity;
             element.SetBorderColor(odd ? m_color1 : m_color2);
             m_allElements.Add(element);
-            element.OnElementStateChanged += OnElementStateUpdate; ;
+            element.OnElementStateChanged += OnElementStateUpdate;
 
 
             if (v.Value.States["count"].Value > 0)

@@ -86,7 +86,7 @@ public class Objective
 		get
 		{
 			// Only exactly 1 reads as true; any other stored value reads as false.
-			return (float)GetState("achieved").Value == 1f;
+			return GetState("achieved").Value == 1f;
 		}
 		protected set
 		{
@@ -98,7 +98,7 @@ public class Objective
 	{
 		get
 		{
-			return (float)GetState("open").Value == 1f;
+			return GetState("open").Value == 1f;
 		}
 		protected set
 		{
@@ -299,7 +299,7 @@ public class Objective
 			return false;
 		}
 		Achieved = true;
-		GameAnalytics.NewDesignEvent("Objective:Achieved:" + ID, (float)Player.Instance.Day);
+		GameAnalytics.NewDesignEvent("Objective:Achieved:" + ID, Player.Instance.Day);
 		foreach (Command command in Commands)
 		{
 			command.Execute();

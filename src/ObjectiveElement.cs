@@ -226,7 +226,7 @@ public class ObjectiveElement : MonoBehaviour
             // is no description text.
             description += description == string.Empty ? string.Empty : "\n";
 
-            description += string.Format("<color=#{0}>\t • {1}</color>", DescriptionHelpers.ColorToHex((Color32)(DescriptionHelpers.IsCommandPositive(v) ? m_descriptionPositiveColor : m_descriptionNegativeColor)),DescriptionHelpers.GetCommandDescription(v,1));
+            description += string.Format("<color=#{0}>\t • {1}</color>", DescriptionHelpers.ColorToHex(DescriptionHelpers.IsCommandPositive(v) ? m_descriptionPositiveColor : m_descriptionNegativeColor),DescriptionHelpers.GetCommandDescription(v,1));
         }
 
         return description;

@@ -52,7 +52,7 @@ public class Player
         get
         {
             // Truncates toward zero, so a stored 3.9 gives day 3.
-            return (int)(float)GetPlayerState("day").Value;
+            return (int)GetPlayerState("day").Value;
         }
     }
 
@@ -111,11 +111,11 @@ public class Player
         {
             SaveGameSystem.Instance.AddState("player." + item.Value.Name, item.Value);
         }
-        CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetFloat("total_score", (float)GetPlayerState("total_score").Value);
+        CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetFloat("total_score", GetPlayerState("total_score").Value);
         // Debug builds on the Windows player overwrite the total_score just saved with 0.
         if (Application.platform == RuntimePlatform.WindowsPlayer && Debug.isDebugBuild)
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetFloat("total_score", 0);
-        CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("gold", Convert.ToInt32((float)GetPlayerState("gold").Value));
+        CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("gold", Convert.ToInt32(GetPlayerState("gold").Value));
     }
 
     public void OnLoad()
@@ -159,7 +159,7 @@ public class Player
 
     public void OnMoneyChange(State s)
     {
-        var incValue = (float)s.Value - s.PreviousValue;
+        var incValue = s.Value - s.PreviousValue;
         if (s.Name == "money")
         {
             if (incValue > 0)
@@ -171,7 +171,7 @@ public class Player
     void OnGoldStateChange(State s)
     {
         // Convert.ToInt32 rounds ties to even, so 2.5 becomes 2 and 3.5 becomes 4.
-        CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("gold", Convert.ToInt32((float)s.Value));
+        CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("gold", Convert.ToInt32(s.Value));
     }
 
     /// <summary>
@@ -197,17 +197,17 @@ public class Player
 
         // Collects every need at or below zero. It stays null when all needs are above zero.
         List<State> listOfStates = null;
-        if ((float)GetPlayerState("hunger").Value <= 0)
+        if (GetPlayerState("hunger").Value <= 0)
         {
             listOfStates = listOfStates ?? new List<State>();
             listOfStates.Add(GetPlayerState("hunger"));
         }
-        if ((float)GetPlayerState("mood").Value <= 0)
+        if (GetPlayerState("mood").Value <= 0)
         {
             listOfStates = listOfStates ?? new List<State>();
             listOfStates.Add(GetPlayerState("mood"));
         }
-        if ((float)GetPlayerState("energy").Value <= 0)
+        if (GetPlayerState("energy").Value <= 0)
         {
             listOfStates = listOfStates ?? new List<State>();
             listOfStates.Add(GetPlayerState("energy"));
@@ -219,8 +219,8 @@ public class Player
             var counter = GetPlayerState("days_to_die");
             // Example starting from 5: bad days one to four warn with 4, 3, 2 and 1. The fifth
             // reaches 0 and returns with no warning.
-            counter.Value = (float)counter.Value - 1;
-            if ((float)GetPlayerState("days_to_die").Value <= 0)
+            counter.Value = counter.Value - 1;
+            if (GetPlayerState("days_to_die").Value <= 0)
                 return;
 
             string text = string.Empty;
@@ -280,7 +280,7 @@ public class Player
 
     public static float Money()
     {
-        return (float)Instance.GetPlayerState("money").Value;
+        return Instance.GetPlayerState("money").Value;
     }
 
     /// <summary>
@@ -437,61 +437,61 @@ public class PlayerCommand : Command
         // Example: +100 with multiplier 2 and count 1 adds 200.
         if (s.Name == "money" && Value > 0)
         {
-            result = Calc((float)s.Value, CanBeMultiplied ? (float)MoneyMultiplier * count : count);
+            result = Calc(s.Value, CanBeMultiplied ? (float)MoneyMultiplier * count : count);
         }
         else
         {
-            result = Calc((float)s.Value, count);
+            result = Calc(s.Value, count);
         }
 
         if (s.Name == "money")
         {
             // Only money increases add to total_score and total_money, so spending never lowers
             // them.
-            var score = result - (float)s.Value;
+            var score = result - s.Value;
             if (score > 0)
             {
                 var totalScoreState = Player.Instance.GetPlayerState("total_score");
-                totalScoreState.Value = (float)totalScoreState.Value + score;
+                totalScoreState.Value = totalScoreState.Value + score;
 
                 var totalMoneyState = Player.Instance.GetPlayerState("total_money");
-                totalMoneyState.Value = (float)totalMoneyState.Value + score;
+                totalMoneyState.Value = totalMoneyState.Value + score;
             }
         }
         else if (s.Name == "energy")
         {
             var maxState = Player.Instance.GetPlayerState("max_energy");
             // energy, mood and hunger are capped at their max state. No lower bound is applied.
-            if (result > (float)maxState.Value) result = maxState.Value;
+            if (result > maxState.Value) result = maxState.Value;
         }
         else if (s.Name == "mood")
         {
             var maxState = Player.Instance.GetPlayerState("max_mood");
-            if (result > (float)maxState.Value) result = maxState.Value;
+            if (result > maxState.Value) result = maxState.Value;
         }
         else if (s.Name == "hunger")
         {
             var maxState = Player.Instance.GetPlayerState("max_hunger");
-            if (result > (float)maxState.Value) result = maxState.Value;
+            if (result > maxState.Value) result = maxState.Value;
         }
         else if (s.Name == "max_hunger")
         {
             var hungerState = Player.Instance.GetPlayerState("hunger");
             // Lowering a max state pulls the matching need down to it. Example: max_mood going
             // from 100 to 80 with mood at 90 sets mood to 80.
-            if (result < (float)hungerState.Value)
+            if (result < hungerState.Value)
                 hungerState.Value = result;
         }
         else if (s.Name == "max_mood")
         {
             var moodState = Player.Instance.GetPlayerState("mood");
-            if (result < (float)moodState.Value)
+            if (result < moodState.Value)
                 moodState.Value = result;
         }
         else if (s.Name == "max_energy")
         {
             var energyState = Player.Instance.GetPlayerState("energy");
-            if (result < (float)energyState.Value)
+            if (result < energyState.Value)
                 energyState.Value = result;
         }
 
@@ -516,7 +516,7 @@ public class PlayerCommand : Command
 
         // Undo applies Change or ChangePercent inverted and skips DoCommand's money and cap rules.
         // For ChangePercent, +10% takes 100 to 110, and undoing it takes 110 back to 100.
-        var result = Calc((float)s.Value, count, true);
+        var result = Calc(s.Value, count, true);
         s.Value = result;
     }
 

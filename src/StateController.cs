@@ -59,16 +59,16 @@ public class StateController : MonoBehaviour
     {
         m_name.text = LanguageController.GetStringByID(m_state).ToUpper();
 
-        SetCurrentValue((float)m_currentState.Value);
-        SetMaxValue((float)m_maxState.Value);
+        SetCurrentValue(m_currentState.Value);
+        SetMaxValue(m_maxState.Value);
     }
 
     void Update()
     {
-        float currMaxV = (float)m_maxState.Value;
-        float currV = (float)m_currentState.Value;
+        float currMaxV = m_maxState.Value;
+        float currV = m_currentState.Value;
         // Fill is current over max. For example, 30 of 120 gives 0.25.
-        float currFill = (float)currV / (float)currMaxV;
+        float currFill = currV / currMaxV;
         if (currFill != m_img.fillAmount || m_currentShowValue != currV || m_currentShowMaxValue != currMaxV)
         {
             // Each frame the shown value and the bar move about 3×deltaTime of the remaining gap
@@ -82,9 +82,9 @@ public class StateController : MonoBehaviour
     private void SetCurrentValue(float v)
     {
         // The shown value is capped at the max, so the arrows compare capped values.
-        if (v > (float)m_maxState.Value)
+        if (v > m_maxState.Value)
         {
-            v = (float)m_maxState.Value;
+            v = m_maxState.Value;
         }
 
         // Equal values leave the arrows unchanged. The first call compares with 0, so a positive
@@ -136,11 +136,11 @@ public class StateController : MonoBehaviour
     {
         if (s.Name == m_state)
         {
-            SetCurrentValue((float)s.Value);
+            SetCurrentValue(s.Value);
         }
         else if (s.Name == ("max_" + m_state))
         {
-            SetMaxValue((float)s.Value);
+            SetMaxValue(s.Value);
         }
     }
 }

@@ -29,8 +29,7 @@ public class TopCountries : MonoBehaviour {
 
     void Awake() {
         // Placeholder rows numbered 1 to m_rowCount are shown until the server list arrives.
-        int count = m_rowCount;
-        for (int i = 0; i < count; ++i) {
+        for (int i = 0; i < m_rowCount; ++i) {
             CreateRow((i + 1).ToString(), "-", "-", "-");
         }
     }

@@ -50,10 +50,8 @@ public class TopPlayers : MonoBehaviour {
             child.gameObject.SetActive(false);
         }
 
-        int count = m_rowCount;
-
         // Placeholder rows with rank numbers are shown until the server reply fills them.
-        for (int i = 0; i < count; ++i) {
+        for (int i = 0; i < m_rowCount; ++i) {
             CreateRow((i + 1).ToString(), "-", "-", "-", "-", "-", "-", 0);
         }
     }

@@ -102,7 +102,7 @@ public class WatchVideoButton : MonoBehaviour
         // Income doubles until TimeCounter halves it back after the bonus duration.
         PlayerCommand.MoneyMultiplier *= 2;
         InvokeRepeating("TimeCounter", 0.0f, 1.0f);
-        GameAnalyticsSDK.GameAnalytics.NewDesignEvent("ad:videoRewarded", (float)Player.Instance.Day);
+        GameAnalyticsSDK.GameAnalytics.NewDesignEvent("ad:videoRewarded", Player.Instance.Day);
     }
     #endregion
 }

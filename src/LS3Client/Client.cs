@@ -35,8 +35,7 @@ namespace LS3Client
         {
             m_running = true;
             Connected = false;
-            ThreadStart ts = new ThreadStart (ProcessClient);
-            m_processThread = new Thread (ts);
+            m_processThread = new Thread (ProcessClient);
             m_processThread.Start ();
         }
 

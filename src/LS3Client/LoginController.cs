@@ -88,14 +88,14 @@ namespace LS3Client
         public JObject GetAllStates ()
         {
             JProperty player = new JProperty ("player", new JObject (
-                Player.Instance.States.Select (p => new JProperty (p.Value.Name, (float)p.Value.Value))
+                Player.Instance.States.Select (p => new JProperty (p.Value.Name, p.Value.Value))
             ));
 
             JProperty items = new JProperty ("items", new JArray (
                 GameData.Items.Values.Select (p => new JObject (
                     new JProperty ("id", p.ID),
                     new JProperty ("states", new JObject (
-                        p.States.Values.Select (s => new JProperty (s.Name, (float)s.Value))
+                        p.States.Values.Select (s => new JProperty (s.Name, s.Value))
                     ))
                 ))
             ));
@@ -104,7 +104,7 @@ namespace LS3Client
                 GameData.Activities.Values.Select (p => new JObject (
                     new JProperty ("id", p.ID),
                     new JProperty ("states", new JObject (
-                        p.States.Values.Select (s => new JProperty (s.Name, (float)s.Value))
+                        p.States.Values.Select (s => new JProperty (s.Name, s.Value))
                     ))
                 ))
             ));
@@ -113,7 +113,7 @@ namespace LS3Client
                 GameData.Jobs.Values.Select (p => new JObject (
                     new JProperty ("id", p.ID),
                     new JProperty ("states", new JObject (
-                        p.States.Values.Select (s => new JProperty (s.Name, (float)s.Value))
+                        p.States.Values.Select (s => new JProperty (s.Name, s.Value))
                     ))
                 ))
             ));
@@ -122,7 +122,7 @@ namespace LS3Client
                 GameData.Objectives.Values.Select (p => new JObject (
                     new JProperty ("id", p.ID),
                     new JProperty ("states", new JObject (
-                        p.States.Values.Select (s => new JProperty (s.Name, (float)s.Value))
+                        p.States.Values.Select (s => new JProperty (s.Name, s.Value))
                     ))
                 ))
             ));
@@ -131,7 +131,7 @@ namespace LS3Client
                 GameData.Events.Values.Select (p => new JObject (
                     new JProperty ("id", p.ID),
                     new JProperty ("states", new JObject (
-                        p.States.Values.Select (s => new JProperty (s.Name, (float)s.Value))
+                        p.States.Values.Select (s => new JProperty (s.Name, s.Value))
                     ))
                 ))
             ));
@@ -156,9 +156,9 @@ namespace LS3Client
             m_serverPlayerInfo.Day = Player.Instance.Day;
             // Money is stored as a float state; Convert.ToInt64 rounds to nearest, so 12.5 becomes
             // 12 and 13.5 becomes 14.
-            m_serverPlayerInfo.Money = System.Convert.ToInt64 ((float)Player.Instance.GetPlayerState ("money").Value);
-            m_serverPlayerInfo.Gold = (float)Player.Instance.GetPlayerState ("gold").Value;
-            m_serverPlayerInfo.TotalScore = System.Convert.ToInt64 ((float)Player.Instance.GetPlayerState ("total_score").Value);
+            m_serverPlayerInfo.Money = System.Convert.ToInt64 (Player.Instance.GetPlayerState ("money").Value);
+            m_serverPlayerInfo.Gold = Player.Instance.GetPlayerState ("gold").Value;
+            m_serverPlayerInfo.TotalScore = System.Convert.ToInt64 (Player.Instance.GetPlayerState ("total_score").Value);
             // Without a current job an empty id and level 0 are sent.
             m_serverPlayerInfo.JobID = Player.Instance.CurrentJob != null ? Player.Instance.CurrentJob.ID : string.Empty;
             m_serverPlayerInfo.JobLevel = Player.Instance.CurrentJob != null ? Player.Instance.CurrentJob.Level () : 0;
