@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 2: a tap on an action button, its cooldown, buttons by requirement, category tabs.</summary>
+/// <summary>A tap on an action button, its cooldown, buttons by requirement, category tabs.</summary>
 [Collection("Game")]
 public class ActionTests
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 20, the chat: the in-process game is the admin; the other player is a bare client of the same server.</summary>
+/// <summary>The chat: the in-process game is the admin; the other player is a bare client of the same server.</summary>
 [Collection("Game")]
 public class ChatTests
 {

@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 13 and 14: the daily bonus and the offline income, both from the server's time.</summary>
+/// <summary>The daily bonus and the offline income, both from the server's time.</summary>
 [Collection("Game")]
 public class DailyBonusTests
 {
@@ -20,7 +20,7 @@ public class DailyBonusTests
         m_game = game;
     }
 
-    #region Daily bonus (job 13)
+    #region Daily bonus
 
     [Fact]
     public void NextDayBonusContinuesTheStreak()
@@ -125,7 +125,7 @@ public class DailyBonusTests
 
     #endregion
 
-    #region Offline income (job 14)
+    #region Offline income
 
     /// <summary>
     /// A job, a time machine and a server time saved 20000 minutes ago (past the last tier): the next server

@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-/// <summary>Job 3: the day a tap advances: daily commands (scaled by count), impacts, random events, needs, autosave.</summary>
+/// <summary>The day a tap advances: daily commands (scaled by count), impacts, random events, needs, autosave.</summary>
 [Collection("Game")]
 public class DayTests
 {

@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Job 4: rows of owned items, activities and the job (sell one, sell all, leave, quit); job 5: levels.</summary>
+/// <summary>Rows of owned items, activities and the job (sell one, sell all, leave, quit); levels.</summary>
 [Collection("Game")]
 public class EntityTests
 {

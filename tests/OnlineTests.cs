@@ -11,7 +11,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 19 and 21-25: nickname, top lists, profile, ban, version check, progress sync; the client's reconnect.</summary>
+/// <summary>Nickname, top lists, profile, ban, version check, progress sync; the client's reconnect.</summary>
 [Collection("Game")]
 public class OnlineTests
 {
@@ -24,7 +24,7 @@ public class OnlineTests
 
     private int Port => m_game.Server.Port;
 
-    #region Nickname (job 19)
+    #region Nickname
 
     [Fact]
     public void NicknameFormRefusesTakenOrEmptyNamesAndSavesAFreeOne()
@@ -80,7 +80,7 @@ public class OnlineTests
 
     #endregion
 
-    #region Top lists (job 21)
+    #region Top lists
 
     [Fact]
     public void TopListsShowPlayersCountriesAndOwnRow()
@@ -167,7 +167,7 @@ public class OnlineTests
 
     #endregion
 
-    #region Profile (job 22)
+    #region Profile
 
     [Fact]
     public void ProfileFromAChatMessageShowsThePlayerWithAdminExtras()
@@ -205,7 +205,7 @@ public class OnlineTests
 
     #endregion
 
-    #region Ban (job 23)
+    #region Ban
 
     /// <summary>
     /// A player game (no privileges: only the public channel) says something; the admin game bans it from the
@@ -254,7 +254,7 @@ public class OnlineTests
 
     #endregion
 
-    #region Version check (job 24)
+    #region Version check
 
     [Fact]
     public void AnotherServerVersionShowsTheUpdateScreenAndGoesOffline()
@@ -276,7 +276,7 @@ public class OnlineTests
 
     #endregion
 
-    #region Progress sync (job 25)
+    #region Progress sync
 
     /// <summary>Every 5th day the game sends its progress; the server's record of the player then holds it.</summary>
     [Fact]

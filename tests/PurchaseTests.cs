@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>Job 18, purchases: the stand-in store takes no payment; paid purchases are the test's own.</summary>
+/// <summary>Purchases: the stand-in store takes no payment; paid purchases are the test's own.</summary>
 [Collection("Game")]
 public class PurchaseTests
 {

@@ -12,7 +12,7 @@ using System.Threading;
 using Xunit;
 
 /// <summary>
-/// Job 9 (quit and start again restores the game) and job 10 (restart), each through the game as its
+/// Quit and start again restores the game, and restart, each through the game as its
 /// own process. The games play offline (a loopback port nobody listens on), so no server pop-up
 /// comes between the taps; earn_some_money is left out, as it may start the coins game.
 /// </summary>

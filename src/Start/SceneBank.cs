@@ -1,4 +1,4 @@
-// The start (part B): the bank screen built in code: Bank, the gold exchange, the reward video and the store's
+// The start: the bank screen built in code: Bank, the gold exchange, the reward video and the store's
 // purchase buttons.
 using System.Linq;
 using TMPro;
@@ -69,7 +69,7 @@ internal static partial class Scene
         #endregion
     }
 
-    #region Part B helpers
+    #region Helpers
     /// <summary>A store button: the UI Button's click starts the purchase; the store's answer goes to InAppController.</summary>
     private static IAPButton PurchaseButton(string name, Transform parent, string productId, string label)
     {

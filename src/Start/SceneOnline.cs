@@ -1,4 +1,4 @@
-// The start (part B): the online screen and the online pop-ups built in code: chat, top lists, profiles, bans,
+// The start: the online screen and the online pop-ups built in code: chat, top lists, profiles, bans,
 // nickname registration, version check, daily bonus and offline income.
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The start (part B): the settings screen built in code: sound, rotation lock, restart, web page, exit, the debug
+// The start: the settings screen built in code: sound, rotation lock, restart, web page, exit, the debug
 // tools, the colour-scheme behaviours, and the Escape key.
 using TMPro;
 using UnityEngine;
